@@ -1255,7 +1255,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 					if (ar != null)
 					{
-						((Control)m_Parent).EndInvoke(ar);
+						// The running call itself is not finished yet, and Mono's EndInvoke would wait for it.
+						if (ar.IsCompleted)
+							((Control)m_Parent).EndInvoke(ar);
 						m_AsyncCallbacks.Remove(ar);
 						ar = null;
 					}

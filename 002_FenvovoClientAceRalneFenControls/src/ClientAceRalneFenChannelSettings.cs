@@ -425,19 +425,22 @@ namespace Fenvovo.ClientAce.RalneFenControls
 			ItemIdentifier[] initItems = new ItemIdentifier[4];
 
 			// create item array
-			initItems[0] = new ItemIdentifier();
-			initItems[0].ItemName = this.ChannelName + NetworkAdapter;
+			// The adapter list comes first, so that a first delivery fills the list before the chosen
+			// adapter is selected in it.
+			initItems[1] = new ItemIdentifier();
+			initItems[1].ItemName = this.ChannelName + NetworkAdapter;
 			// ClientHandle carries the control that shows the value, and CallbackMethod dispatches
 			// on its type.
-			initItems[0].ClientHandle = comboBoxNetworkAdapter;
-			initItems[0].DataType = typeof(string);
+			initItems[1].ClientHandle = comboBoxNetworkAdapter;
+			initItems[1].DataType = typeof(string);
 
-			initItems[1] = new ItemIdentifier();
-			initItems[1].ItemName = this.ChannelName + AvailableNetworkAdapters;
+			initItems[0] = new ItemIdentifier();
+			initItems[0].ItemName = this.ChannelName + AvailableNetworkAdapters;
 			// Here the handle is the constant string itself, not a control. CallbackMethod finds
 			// this item by comparing against the same string.
-			initItems[1].ClientHandle = AvailableNetworkAdapters;
-			initItems[1].DataType = typeof(string[]);
+			initItems[0].ClientHandle = AvailableNetworkAdapters;
+			// The list arrives as one semicolon separated string, which GetAdapters splits.
+			initItems[0].DataType = typeof(string);
 
 			initItems[2] = new ItemIdentifier();
 			initItems[2].ItemName = this.ChannelName + DutyCycle;
@@ -836,7 +839,9 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				if(m_AsyncCallbacks.Count > 0)
 				{
 					iar =  m_AsyncCallbacks[0] as IAsyncResult;
-					EndInvoke(iar);
+					// The running call itself is not finished yet, and Mono's EndInvoke would wait for it.
+					if(iar.IsCompleted)
+						EndInvoke(iar);
 					m_AsyncCallbacks.Remove(iar);
 					iar = null;
 				}
@@ -938,7 +943,8 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 					// The other pages are taken out so the diagnostics page can be inserted
 					// second. They are then re-added in their previous order.
-					foreach(TabPage page in tabControl.TabPages)
+					// A copy is walked, since pages are removed on the way.
+					foreach(TabPage page in new ArrayList(tabControl.TabPages))
 					{
 						if(page != tabPageChannelSettings)
 						{

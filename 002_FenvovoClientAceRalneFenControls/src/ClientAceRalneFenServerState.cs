@@ -299,7 +299,9 @@ namespace Fenvovo.ClientAce.RalneFenControls {
                     // the posted calls that have not yet run.
                     IAsyncResult asyncResult = m_AsyncCallbacks[0] as IAsyncResult; // accessing only index = 0 because only 1 callback allowed at any time
                     // finish the asynchronous Invoke
-                    EndInvoke(asyncResult);
+                    // The running call itself is not finished yet, and Mono's EndInvoke would wait for it.
+                    if (asyncResult.IsCompleted)
+                        EndInvoke(asyncResult);
                     m_AsyncCallbacks.Remove(asyncResult);
                     asyncResult = null;
                 } // if (m_AsyncCallbacks.Count > 0) {
