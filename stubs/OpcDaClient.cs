@@ -295,7 +295,8 @@ namespace Fenvovo.ClientAce.OpcDaClient
 				if (active && !s.Active)
 					s.Sent.Clear(); // the first delivery after activation holds every item
 				s.Active = active;
-				s.Timer.Change(active ? 0 : Timeout.Infinite, active ? s.Rate : Timeout.Infinite);
+				// The first delivery comes after the first scan period, as from a server that scans its devices first.
+				s.Timer.Change(active ? s.Rate : Timeout.Infinite, active ? s.Rate : Timeout.Infinite);
 			}
 		}
 

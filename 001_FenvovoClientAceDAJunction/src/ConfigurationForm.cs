@@ -108,8 +108,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 			ClientSize = new Size(900, 620);
 			StartPosition = FormStartPosition.CenterScreen;
 
-			m_SplitMain = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 300 };
-			m_SplitTop = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 300 };
+			m_SplitMain = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+			m_SplitTop = new SplitContainer { Dock = DockStyle.Fill };
 			m_SplitMain.Panel1.Controls.Add(m_SplitTop);
 
 			GroupBox groupBoxOpc = new GroupBox { Text = "OPC Servers", Dock = DockStyle.Fill };
@@ -147,6 +147,11 @@ namespace Fenvovo.ClientAce.DA_Junction
 			Controls.Add(m_SplitMain);
 			Controls.Add(buttons);
 			FormClosed += delegate { DisconnectServers(); };
+			Load += delegate
+			{
+				m_SplitMain.SplitterDistance = 300;
+				m_SplitTop.SplitterDistance = m_SplitTop.Width / 2;
+			};
 		}
 
 		private void CreateTableStyle()
