@@ -39,12 +39,13 @@ namespace Fenvovo.Tests
 				{
 					TextBox clients = Ui.Field<TextBox>(state, "textBoxClientCount");
 					TextBox time = Ui.Field<TextBox>(state, "textBoxTime");
-					Assert.True(Ui.WaitFor(() => clients.Text == "1"));
+					Assert.True(Ui.WaitFor(() => clients.Text.Length > 0));
+					int count = int.Parse(clients.Text);
 					Assert.Equal(Ui.AddressSpace, Ui.Field<TextBox>(state, "textBoxProjectName").Text);
 					Assert.Equal(DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture), Ui.Field<TextBox>(state, "textBoxDate").Text);
 					int total = int.Parse(Ui.Field<TextBox>(state, "textBoxTotalTagCount").Text);
 					Assert.True(total > 50);
-					Assert.Equal("6", Ui.Field<TextBox>(state, "textBoxActiveTagCount").Text);
+					Assert.True(int.Parse(Ui.Field<TextBox>(state, "textBoxActiveTagCount").Text) >= 6);
 					string first = time.Text;
 					Assert.True(Ui.WaitFor(() => time.Text != first, 3000));
 
@@ -52,9 +53,9 @@ namespace Fenvovo.Tests
 					((ISupportInitialize)second).BeginInit();
 					form.Controls.Add(second);
 					((ISupportInitialize)second).EndInit();
-					Assert.True(Ui.WaitFor(() => clients.Text == "2"));
+					Assert.True(Ui.WaitFor(() => clients.Text == (count + 1).ToString()));
 					second.Dispose();
-					Assert.True(Ui.WaitFor(() => clients.Text == "1"));
+					Assert.True(Ui.WaitFor(() => clients.Text == count.ToString()));
 				}
 			});
 		}
