@@ -189,6 +189,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		private void LoadConfiguration(string configuration)
 		{
 			m_Connections = m_Serializer.Deserialize(configuration);
+			m_Updating = true;
 			foreach (Connection connection in m_Connections)
 			{
 				AddServerToList(connection.Server);
@@ -196,6 +197,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				connection.PropertyChanged += new Connection.PropertyChange(connection_PropertyChanged);
 				Validate(connection);
 			}
+			m_Updating = false;
 			if (m_Connector != null)
 			{
 				foreach (string url in m_Connector.AutoAddedServers)

@@ -66,7 +66,6 @@ namespace Fenvovo.ClientAce.DA_Junction
 		{
 			get
 			{
-				gridTriggers.EndEdit(null, gridTriggers.CurrentRowIndex, false);
 				Triggers result = new Triggers();
 				foreach (Trigger trigger in m_Triggers)
 				{

@@ -149,11 +149,10 @@ namespace Fenvovo.ClientAce.DA_Junction
 			errors          = m_Builder.ToString();
 			m_Builder       = new System.Text.StringBuilder();
 
-			// Cut the last 2 Signs which are a newline
+			// Cut the last newline
 			if (errors != string.Empty)
 			{
-				// Strips the final two characters, which assumes Environment.NewLine is "\r\n".
-				errors = errors.Substring(0, errors.Length - 2);
+				errors = errors.Substring(0, errors.Length - Environment.NewLine.Length);
 			}
 		}
 

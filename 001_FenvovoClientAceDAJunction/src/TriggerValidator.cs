@@ -92,12 +92,10 @@ namespace Fenvovo.ClientAce.DA_Junction
          // line break.
          errors = builder.ToString();
 
-         // finally, cut off the last 2 signs from errors, because there's the newline
+         // finally, cut off the last newline from errors
          if (errors != string.Empty)
          {
-            // Strips the final two characters, which assumes Environment.NewLine is "\r\n" as on
-            // Windows.
-            errors = errors.Substring(0, errors.Length - 2);
+            errors = errors.Substring(0, errors.Length - Environment.NewLine.Length);
          }
       }
 
