@@ -232,6 +232,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		public Connection AddConnection(Control control, PropertyData property, OpcUrl server, string itemName, string itemPath)
 		{
 			Connection connection = m_Connections[m_Connections.Count - 1];
+			AddServerToList(server);
 			m_Updating = true;
 			string name;
 			m_ControlTreeView.GetUniqueControlName(out name, control);
