@@ -22,6 +22,14 @@ namespace Fenvovo.ClientAce.OpcCmn
 	/// <summary>Where the client certificate is kept and what it is called.</summary>
 	public static class CertificateConfiguration
 	{
+		static CertificateConfiguration()
+		{
+			// Until a program sets its own source, the client certificate is the program's, in the user's store.
+			string program = System.IO.Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName);
+			setCertificateSource("UA Applications", WinStoreLocation.CurrentUser, "urn:" + Environment.MachineName + ":" + program);
+			CommonName = program;
+		}
+
 		public static string CertificateStoreName { get; private set; }
 		public static WinStoreLocation CertificateStoreLocation { get; private set; }
 		public static string ApplicationURI { get; private set; }
@@ -46,6 +54,25 @@ namespace Fenvovo.ClientAce.OpcCmn
 	public class PkiCertificate
 	{
 		PkiCertificate(X509Certificate2 certificate) { Certificate = certificate; }
+
+		/// <summary>The certificate with its private key as PKCS#12, kept for the store.</summary>
+		byte[] m_Pfx;
+		const string Password = "pfx";
+
+		/// <summary>Mono's X509 stores keep no private keys, so the stand-in keeps them in a folder of its own.</summary>
+		static string KeyFile(WinStoreLocation location, string storeName, byte[] thumbprint)
+		{
+			string root = Environment.GetFolderPath(location == WinStoreLocation.CurrentUser ? Environment.SpecialFolder.ApplicationData : Environment.SpecialFolder.CommonApplicationData);
+			return System.IO.Path.Combine(root, "Fenvovo.ClientAce.Stubs", "keys", storeName, BitConverter.ToString(thumbprint).Replace("-", "") + ".pfx");
+		}
+
+		static PkiCertificate WithPrivateKey(WinStoreLocation location, string storeName, PkiCertificate certificate)
+		{
+			if (certificate.Certificate.HasPrivateKey)
+				return certificate;
+			string file = KeyFile(location, storeName, certificate.Thumbprint);
+			return System.IO.File.Exists(file) ? new PkiCertificate(new X509Certificate2(System.IO.File.ReadAllBytes(file), Password, X509KeyStorageFlags.Exportable)) : null;
+		}
 
 		public X509Certificate2 Certificate { get; private set; }
 		public byte[] Thumbprint { get { return Certificate.GetCertHash(); } }
@@ -98,8 +125,8 @@ namespace Fenvovo.ClientAce.OpcCmn
 			store.SetKeyEntry("key", new AsymmetricKeyEntry(pair.Private), new[] { new X509CertificateEntry(certificate) });
 			using (var stream = new System.IO.MemoryStream())
 			{
-				store.Save(stream, "pfx".ToCharArray(), random);
-				return new PkiCertificate(new X509Certificate2(stream.ToArray(), "pfx", X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet));
+				store.Save(stream, Password.ToCharArray(), random);
+				return new PkiCertificate(new X509Certificate2(stream.ToArray(), Password, X509KeyStorageFlags.Exportable)) { m_Pfx = stream.ToArray() };
 			}
 		}
 
@@ -115,12 +142,13 @@ namespace Fenvovo.ClientAce.OpcCmn
 			return store;
 		}
 
-		static PkiCertificate Find(WinStoreLocation location, string storeName, Func<PkiCertificate, bool> match)
+		static PkiCertificate Find(WinStoreLocation location, string storeName, bool privateKey, Func<PkiCertificate, bool> match)
 		{
 			X509Store store = Open(location, storeName, OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
 			try
 			{
-				return store.Certificates.Cast<X509Certificate2>().Select(c => new PkiCertificate(c)).FirstOrDefault(match);
+				return store.Certificates.Cast<X509Certificate2>().Select(c => new PkiCertificate(c))
+					.Select(c => privateKey ? WithPrivateKey(location, storeName, c) : c).FirstOrDefault(c => c != null && match(c));
 			}
 			finally
 			{
@@ -130,19 +158,19 @@ namespace Fenvovo.ClientAce.OpcCmn
 
 		public static PkiCertificate fromWindowsStore(WinStoreLocation location, string storeName, byte[] thumbprint)
 		{
-			try { return Find(location, storeName, c => c.Thumbprint.SequenceEqual(thumbprint)); }
+			try { return Find(location, storeName, false, c => c.Thumbprint.SequenceEqual(thumbprint)); }
 			catch (CryptographicException) { return null; }
 		}
 
 		public static PkiCertificate fromWindowsStoreWithPrivateKey(WinStoreLocation location, string storeName, byte[] thumbprint)
 		{
-			try { return Find(location, storeName, c => c.Certificate.HasPrivateKey && c.Thumbprint.SequenceEqual(thumbprint)); }
+			try { return Find(location, storeName, true, c => c.Thumbprint.SequenceEqual(thumbprint)); }
 			catch (CryptographicException) { return null; }
 		}
 
 		public static PkiCertificate fromWindowsStoreWithPrivateKey(WinStoreLocation location, string storeName, string applicationURI)
 		{
-			try { return Find(location, storeName, c => c.Certificate.HasPrivateKey && c.ApplicationURI == applicationURI); }
+			try { return Find(location, storeName, true, c => c.ApplicationURI == applicationURI); }
 			catch (CryptographicException) { return null; }
 		}
 
@@ -155,9 +183,10 @@ namespace Fenvovo.ClientAce.OpcCmn
 
 		public void toWindowsStoreWithPrivateKey(WinStoreLocation location, string storeName)
 		{
-			X509Store store = Open(location, storeName, OpenFlags.ReadWrite);
-			store.Add(Certificate);
-			store.Close();
+			toWindowsStore(location, storeName);
+			string file = KeyFile(location, storeName, Thumbprint);
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+			System.IO.File.WriteAllBytes(file, m_Pfx ?? Certificate.Export(X509ContentType.Pkcs12, Password));
 		}
 	}
 

@@ -209,5 +209,69 @@ namespace Fenvovo.Tests
 				}
 			});
 		}
+
+		static string UaConfig(string opc)
+		{
+			return "<Configuration><Connection IsActive=\"true\" DisableDataChangeOnFocus=\"false\" Access=\"READ\" UpdateRate=\"100\"><Application><Control>textBoxTemperature</Control><Property>Text</Property></Application>"
+				+ "<Opc><Server>opc.tcp://localhost:49320</Server><ServerName>Simulation</ServerName>" + opc + "<ItemName>Channel1.Device1.Temperature</ItemName><ItemPath></ItemPath></Opc><triggers /></Connection></Configuration>";
+		}
+
+		[Fact]
+		public void UaServerWithSecurityGetsACertificateAndTrustsTheServers()
+		{
+			Ui.Run(() =>
+			{
+				string id = Guid.NewGuid().ToString("N");
+				Fenvovo.ClientAce.OpcCmn.CertificateConfiguration.setCertificateSource("Tests" + id, Fenvovo.ClientAce.OpcCmn.WinStoreLocation.CurrentUser, "urn:tests:" + id);
+				string config = UaConfig("<SecurityPolicyUri>http://opcfoundation.org/UA/SecurityPolicy#Basic256Sha256</SecurityPolicyUri><MessageSecurityMode>3</MessageSecurityMode><UserIdentityType>Anonymous</UserIdentityType>");
+				System.Collections.Generic.List<string> dialogs = new System.Collections.Generic.List<string>();
+				using (new DialogAnswerer(form =>
+				{
+					dialogs.Add(form.GetType().Name);
+					if (form is Fenvovo.ClientAce.BrowseControls.CreateCertificateDialog)
+						Assert.Equal("urn:tests:" + id, ((Fenvovo.ClientAce.BrowseControls.CreateCertificateDialog)form).ApplicationURI);
+					((Button)form.Controls["buttonOK"]).PerformClick();
+					return true;
+				}))
+				{
+					using (MainForm form = Show(config))
+						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
+					Assert.Equal(new[] { "CreateCertificateDialog", "ShowCertificateDialog" }, dialogs);
+					// the client certificate and the trusted server certificate are found in the store next time
+					using (MainForm form = Show(config))
+						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
+					Assert.Equal(2, dialogs.Count);
+				}
+			});
+		}
+
+		[Fact]
+		public void UaServerAsksForTheUserNameAndRefusesAWrongPassword()
+		{
+			Ui.Run(() =>
+			{
+				string config = UaConfig("<UserIdentityType>UserName</UserIdentityType><UserName>operator</UserName>");
+				string password = "secret";
+				using (new DialogAnswerer(form =>
+				{
+					Fenvovo.ClientAce.BrowseControls.UserNameDlg dialog = (Fenvovo.ClientAce.BrowseControls.UserNameDlg)form;
+					Assert.Equal("operator", dialog.Username);
+					dialog.Password = password;
+					((Button)form.Controls["buttonOK"]).PerformClick();
+					return true;
+				}))
+				{
+					using (MainForm form = Show(config))
+						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
+					password = "wrong";
+					int before = (int)Ui.Read("_System._ClientCount");
+					using (MainForm form = Show(config))
+					{
+						Assert.Equal(before, (int)Ui.Read("_System._ClientCount"));
+						Assert.False(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text.Length > 0, 1000));
+					}
+				}
+			});
+		}
 	}
 }
