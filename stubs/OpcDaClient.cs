@@ -229,6 +229,13 @@ namespace Fenvovo.ClientAce.OpcDaClient
 			m_Error = "Not connected.";
 		}
 
+		/// <summary>Throws, with the reason, when this client is not connected.</summary>
+		void CheckConnected()
+		{
+			if (m_Server == null)
+				throw new InvalidOperationException(m_Error);
+		}
+
 		OpcServerStandIn Server
 		{
 			get
@@ -303,7 +310,7 @@ namespace Fenvovo.ClientAce.OpcDaClient
 		public ReturnCode SubscriptionModify(int serverSubscription, bool active)
 		{
 			Subscription s = GetSubscription(serverSubscription);
-			Server.ToString();
+			CheckConnected();
 			SetActive(s, active);
 			return ReturnCode.SUCCEEDED;
 		}
@@ -322,7 +329,7 @@ namespace Fenvovo.ClientAce.OpcDaClient
 		public ReturnCode SubscriptionRemoveItems(int serverSubscription, ref ItemIdentifier[] itemIdentifiers)
 		{
 			Subscription s = GetSubscription(serverSubscription);
-			Server.ToString();
+			CheckConnected();
 			ReturnCode code = ReturnCode.SUCCEEDED;
 			lock (m_Subscriptions)
 				foreach (ItemIdentifier item in itemIdentifiers)
@@ -342,7 +349,7 @@ namespace Fenvovo.ClientAce.OpcDaClient
 
 		public void SubscriptionCancel(int serverSubscription)
 		{
-			Server.ToString();
+			CheckConnected();
 			lock (m_Subscriptions)
 			{
 				GetSubscription(serverSubscription).Timer.Dispose();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using Fenvovo.ClientAce.BrowseControls;
 using Fenvovo.ClientAce.OpcDaClient;
