@@ -183,6 +183,29 @@ namespace Fenvovo.Tests
 		}
 
 		[Fact]
+		public void GridEditsStayInTheirRowAndARowBorderClickIsHarmless()
+		{
+			Ui.Run(() =>
+			{
+				using (ConfigurationForm editor = new ConfigurationForm(Connector(JunctionRuntimeTests.ExampleConfig)))
+				{
+					editor.Show();
+					editor.Grid.CurrentCell = new DataGridCell(0, 0);
+					editor.Grid.CurrentCell = new DataGridCell(1, 0);
+					Assert.Equal(("textBoxTemperature", "textBoxMessage"), (editor.Connections[0].ControlName, editor.Connections[1].ControlName));
+					Ui.Field<DataGridComboBoxColumn>(editor, "m_ControlColumn").comboBox.SelectedItem = "textBoxSensor";
+					Assert.Equal(("textBoxTemperature", "textBoxSensor"), (editor.Connections[0].ControlName, editor.Connections[1].ControlName));
+
+					// a mouse-down on a row border in the row header, where the grid ends the resize drag
+					int y = Enumerable.Range(0, editor.Grid.Height).First(i => editor.Grid.HitTest(5, i).Type == DataGrid.HitTestType.RowResize);
+					MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0);
+					foreach (string handler in new[] { "OnMouseMove", "OnMouseDown" })
+						typeof(ConnectorGrid).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor.Grid, new object[] { click });
+				}
+			});
+		}
+
+		[Fact]
 		public void EditorRunsOnItsOwnAndBrowsesServers()
 		{
 			Ui.Run(() =>

@@ -116,7 +116,16 @@ namespace Fenvovo.ClientAce.DA_Junction
 				// lParam packs X in the low word and Y in the high word; X 10, Y 20 gives 10 + 20
 				// * 65536 = 1310730.
 				int lParam = e.X + (e.Y * 65536);
-				PostMessage(Handle, WM_LBUTTONUP, 0, lParam);
+				try
+				{
+					PostMessage(Handle, WM_LBUTTONUP, 0, lParam);
+				}
+				catch (Exception ex)
+				{
+					// Without user32's PostMessage (as under Mono) the click goes on as a resize drag.
+					CustomTrace.GetInstance().TraceCode(CustomTrace.OpcConnector, System.Diagnostics.TraceEventType.Error, 0, "ConnectorGrid::OnMouseDown",
+						"{0} ex.Message : {1}", ex.GetType().Name, ex.Message);
+				}
 			}
 			if (m_CurrentHitPoint.Type == HitTestType.RowHeader && e.Button == MouseButtons.Right && m_CurrentHitPoint.Row >= 0)
 			{

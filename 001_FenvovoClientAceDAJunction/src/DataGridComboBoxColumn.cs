@@ -58,9 +58,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 			object selectedItem = comboBox.SelectedItem;
 			if (selectedItem != null)
 			{
-				// ComboHide writes to the row the CurrencyManager is on now, not to m_Row, so it
-				// relies on position not changing while the editor is shown.
-				this.SetColumnValueAtRow(m_CMSource, m_CMSource.Position, selectedItem);
+				// Written to the edited row: the CurrencyManager may already be on the next one.
+				this.SetColumnValueAtRow(m_CMSource, m_Row, selectedItem);
 			}
 			combobox.Visible = false;
 			combobox.Hide();
@@ -73,7 +72,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			{
 				if (m_CMSource != null)
 				{
-					this.SetColumnValueAtRow(m_CMSource, m_CMSource.Position, selectedItem);
+					this.SetColumnValueAtRow(m_CMSource, m_Row, selectedItem);
 				}
 			}
 		}
