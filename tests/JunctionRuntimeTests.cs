@@ -13,12 +13,13 @@ namespace Fenvovo.Tests
 	{
 		internal static readonly string ExampleConfig = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JunctionExample.xml"));
 
-		/// <summary>Shows the example form; closing it (also by Dispose here) disconnects its servers.</summary>
+		/// <summary>Shows the example form; closing it disconnects its servers, and so does disposing it here, as
+		/// Mono's Dispose raises no Closing and would leave the connector to its finalizer.</summary>
 		static MainForm Show(string config)
 		{
 			MainForm form = new MainForm(config);
 			form.Show();
-			form.Disposed += delegate { form.Close(); };
+			form.Disposed += delegate { form.Connector.Dispose(); };
 			return form;
 		}
 
