@@ -133,12 +133,19 @@ namespace Fenvovo.Tests
 		}
 
 		[Fact]
-		public void WithoutTheRegistryKeyTheToolPathIsEmpty()
+		public void WithoutTheRegistryKeySigningStopsWithAMessage()
 		{
 			Registry.LocalMachine.DeleteSubKeyTree(KeyName);
 			Project cs = m_Host.AddProject(VisualStudioHost.CSharp, "App", "");
-			Exec(SignCommand, cs);
-			Assert.Equal("\"\" \"$(TargetPath)\" \"$(TargetName).lic\"\r\n\"\" \"$(TargetDir)$(TargetName).vshost.exe\" \"$(TargetName).vshost.lic\"", VisualStudioHost.PostBuildEvent(cs));
+			Ui.Run(() =>
+			{
+				using (DialogAnswerer answerer = new DialogAnswerer())
+				{
+					Exec(SignCommand, cs);
+					Assert.Equal(new[] { ": Sign.exe not found. Please re-install." }, answerer.Messages);
+				}
+			});
+			Assert.Equal("", VisualStudioHost.PostBuildEvent(cs));
 
 			object varIn = null, varOut = null;
 			bool handled = true;

@@ -6,6 +6,7 @@ using Microsoft.Win32;
 using Microsoft.VisualStudio.CommandBars;
 using System;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 #endregion
 
@@ -257,6 +258,13 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 		
 		private void SignProject(Project project)
 		{
+			// Without the tool's path the post-build lines would call an empty command.
+			if(InstallPath == null)
+			{
+				MessageBox.Show(m_MessageBoxMessage);
+				return;
+			}
+
 			if(project.Kind == m_VBID)
 			{
 				// VB projects also keep their state in a persisted solution global, which
@@ -438,7 +446,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 						}
 
 						result = vsCommandStatus.vsCommandStatusUnsupported;
-						break;
+						continue;
 					}
 					
 					else if(project.Kind == m_CSID)
@@ -501,14 +509,14 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 		{
 			get
 			{
-				// Returns null when the key or value is missing. String concatenation then treats
-				// null as empty, so the command line is built with an empty quoted tool path.
+				// Returns null when the key or value is missing; SignProject then stops with a message.
 				RegistryKey key = Registry.LocalMachine.OpenSubKey(m_LocalMachineSubKey);
 				if (key == null)
 				{
 					return null;
 				}
 				object entry = key.GetValue(m_RegistryValue);
+				key.Close();
 				if (entry == null)
 				{
 					return null;
