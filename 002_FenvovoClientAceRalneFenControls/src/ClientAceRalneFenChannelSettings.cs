@@ -849,9 +849,9 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 			// then update described elements possibly already still 
 			// waiting for changes
-			try
+			foreach(ItemValueCallback newValue in items)
 			{
-				foreach(ItemValueCallback newValue in items)
+				try
 				{
 					TextBox box = newValue.ClientHandle as TextBox;
 					if(box != null)
@@ -864,7 +864,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 						if (num  != null )
 						{
 							// The spinner accepts only 1 to 10. A server value outside that range
-							// throws, and the empty catch skips the rest of this batch.
+							// throws, and the empty catch skips only this item.
 							num.Value = Convert.ToDecimal(((ItemValue)newValue).Value);
 						}
 						else
@@ -884,8 +884,10 @@ namespace Fenvovo.ClientAce.RalneFenControls
 								{
 									ArrayList list = new ArrayList();
 									this.GetAdapters(0, ((ItemValue)newValue).Value.ToString(), list);
-									// AddRange appends to the items already in the list.
-									comboBoxNetworkAdapter.Items.AddRange((string[])list.ToArray(typeof(string)));
+									// Only adapters not yet in the list are added, so a repeated delivery adds no duplicates.
+									foreach(string adapter in list)
+										if(!comboBoxNetworkAdapter.Items.Contains(adapter))
+											comboBoxNetworkAdapter.Items.Add(adapter);
 								}
 								else
 								{
@@ -908,9 +910,9 @@ namespace Fenvovo.ClientAce.RalneFenControls
 						}
 					}
 				}
+				catch (Exception)
+				{}
 			}
-			catch (Exception)
-			{}
 		}
 
 		/// <summary>
