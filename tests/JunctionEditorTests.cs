@@ -92,6 +92,10 @@ namespace Fenvovo.Tests
 			connection.PropertyName = "Value/Nothing";
 			Assert.Equal(("Invalid Property.", ConnectionState.INVALIDELEMENT), Validate(connection));
 
+			connection.PropertyName = "Value";
+			connection.ControlName = null;
+			Assert.Equal(("Invalid Controlname.", ConnectionState.MISSINGELEMENT), Validate(connection));
+
 			Assert.False(new ConnectionValidator().ValidateDeserializedConnection(new Connection { ControlName = "a", PropertyName = "Text", Server = new OpcUrl(Server) }));
 		}
 
@@ -139,6 +143,9 @@ namespace Fenvovo.Tests
 				{
 					editor.Show();
 					Assert.Contains("panel1/textBoxLevel/", editor.ControlTreeView.TreeView.Nodes.Cast<TreeNode>().Select(n => n.Text));
+					// a filter dialog made with a depth out of range keeps its least depth
+					using (FilterDialog filter = new FilterDialog(null, 0))
+						Assert.Equal(1, filter.IterationDepth);
 					Assert.Equal(12, editor.Connections.Count);
 					Assert.Same(Find(parent, "textBoxLevel"), editor.Connections[7].Control);
 					// the validator's warnings: an array item, and text written to a short
@@ -201,6 +208,9 @@ namespace Fenvovo.Tests
 					MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0);
 					foreach (string handler in new[] { "OnMouseMove", "OnMouseDown" })
 						typeof(ConnectorGrid).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor.Grid, new object[] { click });
+
+					// the grid's columns taken off it
+					editor.Grid.TableStyles.Clear();
 				}
 			});
 		}

@@ -13,11 +13,12 @@ namespace Fenvovo.Tests
 	{
 		internal static readonly string ExampleConfig = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "JunctionExample.xml"));
 
-		/// <summary>Shows the example form; closing it disconnects its servers, and so does disposing it here, as
-		/// Mono's Dispose raises no Closing and would leave the connector to its finalizer.</summary>
-		static MainForm Show(string config)
+		/// <summary>Shows the example form, after a pause with no messages pumped if asked; closing it disconnects its
+		/// servers, and so does disposing it here, as Mono's Dispose raises no Closing and would leave the connector to its finalizer.</summary>
+		static MainForm Show(string config, int pause = 0)
 		{
 			MainForm form = new MainForm(config);
+			System.Threading.Thread.Sleep(pause);
 			form.Show();
 			form.Disposed += delegate { form.Connector.Dispose(); };
 			return form;
@@ -48,7 +49,8 @@ namespace Fenvovo.Tests
 			{
 				Ui.Write("Channel1.Device1.Level", (short)25);
 				Ui.Write("Channel1.Device1.Setpoint", 40);
-				using (MainForm form = Show(ExampleConfig))
+				// the first data changes come before the form is shown
+				using (MainForm form = Show(ExampleConfig, 1000))
 				{
 					TextBox temperature = Find<TextBox>(form, "textBoxTemperature");
 					Assert.True(Ui.WaitFor(() => temperature.Text == "21.5"));
@@ -141,18 +143,23 @@ namespace Fenvovo.Tests
 		}
 
 		[Fact]
-		public void AllKeysTriggerWritesOnAnyKey()
+		public void AllKeysAndMouseTriggersOnAnotherControlWrite()
 		{
 			Ui.Run(() =>
 			{
 				string config = Config("textBoxMessage", "Text", "WRITE", "Channel1.Device1.Message",
-					"<triggers><trigger><control>textBoxMessage</control><event>KeyUp</event><condition>&lt;All Keys&gt;</condition></trigger></triggers>");
+					"<triggers><trigger><control>textBoxMessage</control><event>KeyUp</event><condition>&lt;All Keys&gt;</condition></trigger>"
+					+ "<trigger><control>buttonWrite</control><event>MouseUp</event></trigger></triggers>");
 				using (MainForm form = Show(config))
 				{
 					TextBox message = Find<TextBox>(form, "textBoxMessage");
 					message.Text = "any key";
 					Ui.Field<KeyEventHandler>(form.Connector, "triggerKeyHandler")(message, new KeyEventArgs(Keys.F7));
 					Assert.Equal("any key", Ui.Read("Channel1.Device1.Message"));
+
+					message.Text = "by mouse";
+					Ui.Field<MouseEventHandler>(form.Connector, "triggerMouseHandler")(Find<Button>(form, "buttonWrite"), new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+					Assert.Equal("by mouse", Ui.Read("Channel1.Device1.Message"));
 				}
 			});
 		}
@@ -174,6 +181,17 @@ namespace Fenvovo.Tests
 				TextBox temperature = Find<TextBox>(form, "textBoxTemperature");
 				temperature.Text = "";
 				Assert.True(Ui.WaitFor(() => temperature.Text == "21.5"));
+
+				// a control coloured by a refused write gets its own colour back after a reconnect
+				TextBox level = Find<TextBox>(form, "textBoxLevel");
+				System.Drawing.Color own = level.BackColor;
+				level.Text = "not a number";
+				Find<Button>(form, "buttonWrite").PerformClick();
+				Assert.Equal(form.Connector.BackColorError, level.BackColor);
+				form.Connector.DisconnectAllServers();
+				form.Connector.ReconnectAllServers();
+				Assert.True(Ui.WaitFor(() => level.Text != "not a number"));
+				Assert.Equal(own, level.BackColor);
 				form.Close();
 				Assert.Equal(before, (int)Ui.Read("_System._ClientCount"));
 			});
@@ -226,22 +244,31 @@ namespace Fenvovo.Tests
 				Fenvovo.ClientAce.OpcCmn.CertificateConfiguration.setCertificateSource("Tests" + id, Fenvovo.ClientAce.OpcCmn.WinStoreLocation.CurrentUser, "urn:tests:" + id);
 				string config = UaConfig("<SecurityPolicyUri>http://opcfoundation.org/UA/SecurityPolicy#Basic256Sha256</SecurityPolicyUri><MessageSecurityMode>3</MessageSecurityMode><UserIdentityType>Anonymous</UserIdentityType>");
 				System.Collections.Generic.List<string> dialogs = new System.Collections.Generic.List<string>();
+				bool trust = false;
 				using (new DialogAnswerer(form =>
 				{
 					dialogs.Add(form.GetType().Name);
 					if (form is Fenvovo.ClientAce.BrowseControls.CreateCertificateDialog)
 						Assert.Equal("urn:tests:" + id, ((Fenvovo.ClientAce.BrowseControls.CreateCertificateDialog)form).ApplicationURI);
-					((Button)form.Controls["buttonOK"]).PerformClick();
+					((Button)form.Controls[trust || dialogs.Count == 1 ? "buttonOK" : "buttonCancel"]).PerformClick();
 					return true;
 				}))
 				{
+					// a rejected server certificate: no connection
+					int before = (int)Ui.Read("_System._ClientCount");
+					using (MainForm form = Show(config))
+					{
+						Assert.Equal(before, (int)Ui.Read("_System._ClientCount"));
+						Assert.False(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text.Length > 0, 1000));
+					}
+					trust = true;
 					using (MainForm form = Show(config))
 						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
-					Assert.Equal(new[] { "CreateCertificateDialog", "ShowCertificateDialog" }, dialogs);
+					Assert.Equal(new[] { "CreateCertificateDialog", "ShowCertificateDialog", "ShowCertificateDialog" }, dialogs);
 					// the client certificate and the trusted server certificate are found in the store next time
 					using (MainForm form = Show(config))
 						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
-					Assert.Equal(2, dialogs.Count);
+					Assert.Equal(3, dialogs.Count);
 				}
 			});
 		}
@@ -253,8 +280,10 @@ namespace Fenvovo.Tests
 			{
 				string config = UaConfig("<UserIdentityType>UserName</UserIdentityType><UserName>operator</UserName>");
 				string password = "secret";
+				int prompts = 0;
 				using (new DialogAnswerer(form =>
 				{
+					prompts++;
 					Fenvovo.ClientAce.BrowseControls.UserNameDlg dialog = (Fenvovo.ClientAce.BrowseControls.UserNameDlg)form;
 					Assert.Equal("operator", dialog.Username);
 					dialog.Password = password;
@@ -264,6 +293,21 @@ namespace Fenvovo.Tests
 				{
 					using (MainForm form = Show(config))
 						Assert.True(Ui.WaitFor(() => Find<TextBox>(form, "textBoxTemperature").Text == "21.5"));
+
+					// a write after the server went away connects again with the user name
+					string write = config.Replace("Access=\"READ\"", "Access=\"WRITE\"").Replace("Channel1.Device1.Temperature", "Channel1.Device1.Message")
+						.Replace("<triggers />", "<triggers><trigger><control>textBoxTemperature</control><event>Click</event></trigger></triggers>");
+					using (MainForm form = Show(write))
+					{
+						Assert.Equal(2, prompts);
+						foreach (Fenvovo.ClientAce.OpcDaClient.DaServerMgt server in Ui.Field<Hashtable>(form.Connector, "m_Servers").Values)
+							server.Disconnect();
+						TextBox temperature = Find<TextBox>(form, "textBoxTemperature");
+						temperature.Text = "by operator";
+						Ui.Field<EventHandler>(form.Connector, "triggerValueChanged")(temperature, EventArgs.Empty);
+						Assert.Equal(3, prompts);
+						Assert.Equal("by operator", Ui.Read("Channel1.Device1.Message"));
+					}
 					password = "wrong";
 					int before = (int)Ui.Read("_System._ClientCount");
 					using (MainForm form = Show(config))

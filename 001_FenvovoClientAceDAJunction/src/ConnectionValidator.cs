@@ -165,7 +165,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		private void CheckControl()
 		{
 			// First check the control:
-			if (m_Connection.Control == null || m_Connection.ControlName == DefaultControlName || m_Connection.ControlName.Length == 0)
+			if (m_Connection.Control == null || m_Connection.ControlName == DefaultControlName || (m_Connection.ControlName != null && m_Connection.ControlName.Length == 0))
 			{
 				m_Builder.Append(m_ControlNotSet);
 				m_Builder.Append(Environment.NewLine);
@@ -199,9 +199,12 @@ namespace Fenvovo.ClientAce.DA_Junction
 			else // control is valid and set, so check the property
 			{
 				// A missing control was already reported by CheckControl. Here the property stays
-				// unresolved, PropertyInfo is left unchanged, and m_PropertyReady stays true.
+				// unresolved, PropertyInfo is left unchanged, and the type checks are skipped.
 				if (m_Connection.Control == null)
+				{
+					m_PropertyReady = false;
 					return;
+				}
 
 				// database binding property names have to be splitted by "/"
 				string[] propertyname = m_Connection.PropertyName.Split('/');

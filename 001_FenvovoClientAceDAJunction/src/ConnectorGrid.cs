@@ -31,7 +31,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		private int m_HitCol = -1;
 		private readonly int m_FirstVisibleRowX;
 		private readonly int m_FirstVisibleRowY;
-		private HitTestInfo m_CurrentHitPoint;
+		private HitTestInfo m_CurrentHitPoint = HitTestInfo.Nowhere;
 		private readonly MenuItem m_MenuItemRemove;
 		private Container components;
 		#endregion
@@ -70,6 +70,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				{
 					components.Dispose();
 				}
+				m_ToolTip.Dispose();
 			}
 
 			base.Dispose(disposing);

@@ -234,6 +234,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 				{
 					components.Dispose();
 				}
+				// The image list's container was replaced by ManualInitializeComponent.
+				imageListControls.Dispose();
+				m_FilterDialog.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -96,6 +96,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 					DAConnector.Config = configForm.Configuration;
 					RaiseComponentChanged();
 				}
+				configForm.Dispose();
 
 			}
 			catch(Exception ex)

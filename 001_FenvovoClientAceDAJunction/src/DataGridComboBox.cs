@@ -59,7 +59,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		public string GetValueText(int index)
 		{
 			// Check of the specified index is valid
-			if (index < 0 && index >= Items.Count)
+			if (index < 0 || index >= Items.Count)
 				throw new IndexOutOfRangeException("Invalid index.");
 			string result = string.Empty;
 			try
@@ -101,7 +101,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		public string GetDisplayText(int index)
 		{
 			// Check of the specified index is valid
-			if (index < 0 && index >= Items.Count)
+			if (index < 0 || index >= Items.Count)
 				throw new IndexOutOfRangeException("Invalid index.");
 
 			string result = string.Empty;

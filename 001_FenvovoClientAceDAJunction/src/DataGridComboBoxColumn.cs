@@ -127,8 +127,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 		// Protected members
 		protected override void SetDataGridInColumn(DataGrid value)
 		{
-			// Creates a new combobox for the column
-			value.Controls.Add(combobox);
+			// Creates a new combobox for the column; a column taken off its grid gets null.
+			if (value != null)
+				value.Controls.Add(combobox);
 			// The combo box must be a child control of the grid before the base class sees the
 			// grid, or it would not draw over the cells.
 			base.SetDataGridInColumn(value);
@@ -172,17 +173,19 @@ namespace Fenvovo.ClientAce.DA_Junction
 			// instance with the same name as a list item.
 			if (val != null && val.GetType() == typeof(PropertyData))
 			{
+				bool found = false;
 				foreach (PropertyData item in comboBox.Items)
 				{
 					if (((PropertyData)val).PropertyName == item.PropertyName)
 					{
 						comboBox.SelectedItem = item;
+						found = true;
 						break;
 					}
 				}
 
 				// Check if the value was auto renamed and was not found.
-				if (!comboBox.Items.Contains(val))
+				if (!found)
 				{
 					comboBox.Items.Add(val);
 					comboBox.SelectedItem = val;
@@ -269,6 +272,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 			if (DataGridTableStyle.DataGrid.IsSelected(rowNum))
 			{
+				brush.Dispose();
+				brush2.Dispose();
 				brush = new SolidBrush(DataGridTableStyle.SelectionBackColor);
 				brush2 = new SolidBrush(DataGridTableStyle.SelectionForeColor);
 			}
@@ -293,9 +298,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 					break;
 			}
 
-			// This replaces any right-to-left flag set above, so alignToRight has no effect on the
-			// drawn text.
-			format.FormatFlags = StringFormatFlags.NoWrap;
+			// Added to a right-to-left flag set above.
+			format.FormatFlags |= StringFormatFlags.NoWrap;
 
 			g.FillRectangle(brush, rect);
 			// Text starts 2 pixels lower than the filled cell to line up with the editor text.
@@ -306,6 +310,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 			g.DrawString(val, DataGridTableStyle.DataGrid.Font, brush2, rect, format);
 
 			format.Dispose();
+			brush.Dispose();
+			brush2.Dispose();
 		}
 
 		#endregion

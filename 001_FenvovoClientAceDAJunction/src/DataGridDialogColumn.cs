@@ -77,8 +77,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 		protected override void SetDataGridInColumn(DataGrid value)
 		{
-			// Always add the button to the DataGrid.
-			value.Controls.Add(m_Button);
+			// Always add the button to the DataGrid; a column taken off its grid gets null.
+			if (value != null)
+				value.Controls.Add(m_Button);
 			base.SetDataGridInColumn(value);
 		}
 
@@ -155,7 +156,7 @@ namespace Fenvovo.ClientAce.DA_Junction
             // Connections whose SettingState equals "..." are drawn in blue.
             if (connection != null && connection.SettingState == "...")
             {
-                foreBrush = new SolidBrush(Color.Blue);
+                foreBrush = Brushes.Blue;
             }
             base.Paint(g, bounds, source, rowNum, backBrush, foreBrush, alignToRight);
         }

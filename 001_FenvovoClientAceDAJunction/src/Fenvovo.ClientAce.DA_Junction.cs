@@ -438,6 +438,9 @@ namespace Fenvovo.ClientAce.DA_Junction
                     // init servers
                     InitServers();
                     InitWriteConnections();
+                    // Data changes come on a server thread and are marshalled to the parent, so its
+                    // handle is made here, on the UI thread, before the first subscription.
+                    IntPtr parentHandle = ((Control)m_Parent).Handle;
                     InitReadConnections();
 
                     m_Connected = true;
@@ -917,8 +920,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 			finally
 			{
 				// Lookup tables are emptied even when a disconnect throws, so a later EndInit can
-				// rebuild them without duplicate-key failures; triggers, tooltips and connections
-				// are not cleared.
+				// rebuild them without duplicate-key failures; triggers and connections are not
+				// cleared. Controls get their own colours back, so that EndInit records those and
+				// not an error colour, and the tooltips are released, as EndInit makes them anew.
 				if (m_Servers != null)
 					m_Servers.Clear();
 				if (m_ControlNames != null)
@@ -928,7 +932,17 @@ namespace Fenvovo.ClientAce.DA_Junction
 				if (m_SubscriptionsClient != null)
 					m_SubscriptionsClient.Clear();
 				if (m_ControlColors != null)
+				{
+					foreach (DictionaryEntry controlColor in m_ControlColors)
+						((Control)controlColor.Key).BackColor = (Color)controlColor.Value;
 					m_ControlColors.Clear();
+				}
+				if (m_ToolTips != null)
+				{
+					foreach (ToolTipWrapper toolTipWrapper in m_ToolTips.Values)
+						toolTipWrapper.toolTip.Dispose();
+					m_ToolTips.Clear();
+				}
 
 				m_Connected = false;
 			}
@@ -999,6 +1013,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 					connectInfo.ClientPrivateKey = connection.Server.ClientPrivateKey;
 					connectInfo.CertificateStoreLocation = connection.Server.CertificateStoreLocation;
 					connectInfo.CertificateStoreName = connection.Server.CertificateStoreName;
+					connectInfo.UserIdentity = connection.Server.UserIdentity;
 					connect(serverAssociated, connection.Server.Url, 1, ref connectInfo, out connectFailed);
 					
 					// skip the connection if the server could not be reached
@@ -1087,8 +1102,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 		/// </summary>
 		void OnKeyEvent(object sender, KeyEventArgs args)
 		{
-			// find all connections with corresponing control (because key event is not related to a control :-()
-			Connections connections = GetWriteConnections((Control)sender);
+			// find all connections with a trigger on the control (because key event is not related to a control :-()
+			Connections connections = GetConnectionsForTrigger((Control)sender);
 			foreach (Connection connection in connections)
 			{
 				foreach (Trigger trigger in connection.Triggers)
@@ -1125,9 +1140,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 		/// <param name="sender"></param>
 		void HandleWriteEvent(object sender)
 		{
-			// Unlike OnTriggerEvent, this writes every write connection bound to the sender
-			// itself, one Write call per connection with no grouping by server.
-			Connections connections = GetWriteConnections((Control)sender);
+			// Unlike OnTriggerEvent, this writes every write connection with a trigger on the
+			// sender, one Write call per connection with no grouping by server.
+			Connections connections = GetConnectionsForTrigger((Control)sender);
 			foreach (Connection connection in connections)
 			{
 				DaServerMgt server = (DaServerMgt)m_Servers[connection.Server];
@@ -1146,6 +1161,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 					connectInfo.ClientPrivateKey = connection.Server.ClientPrivateKey;
 					connectInfo.CertificateStoreLocation = connection.Server.CertificateStoreLocation;
 					connectInfo.CertificateStoreName = connection.Server.CertificateStoreName;
+					connectInfo.UserIdentity = connection.Server.UserIdentity;
 					// The result of the reconnect is ignored here, so the write is tried even when
 					// the reconnect failed and then falls into the catch.
 					connect(server, connection.Server.Url, 1, ref connectInfo, out bool success);
@@ -1185,9 +1201,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 		{
 			try
 			{
-				// The callback can arrive before the parent's window handle exists; reading Handle
-				// forces its creation, and BeginInvoke below needs a handle to marshal onto the UI
-				// thread.
+				// EndInit made the parent's window handle on the UI thread; should it be missing here,
+				// reading Handle forces its creation, and BeginInvoke below needs a handle to marshal
+				// onto the UI thread.
 				while (!((Control)m_Parent).IsHandleCreated) 
 				{
 					IntPtr handle = ((Control)m_Parent).Handle;
@@ -1268,6 +1284,10 @@ namespace Fenvovo.ClientAce.DA_Junction
 				if (lockTaken)
 					Monitor.Exit(m_AsyncCallbacks.SyncRoot);
 			}
+
+			// Data changes still queued when DisconnectAllServers emptied the tables are dropped.
+			if (!m_Connected)
+				return;
 
 			foreach (ItemValueCallback itemValue in items)
 			{
@@ -1662,7 +1682,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 						CertificateConfiguration.CertificateStoreName,
 						thumbprint);
 					// An unknown server certificate is shown to the user and stored only when
-					// accepted; either way execution goes on to Connect.
+					// accepted; a rejected one ends the connect.
 					if (checkedEntry == null)
 					{
 						ShowCertificateDialog crtDialog001 = new ShowCertificateDialog(serverCert);
@@ -1673,8 +1693,18 @@ namespace Fenvovo.ClientAce.DA_Junction
 								CertificateConfiguration.CertificateStoreLocation,
 								CertificateConfiguration.CertificateStoreName);
 						}
+						else
+						{
+							endConnect = true;
+						}
 					}
 				}
+			}
+			// Without an accepted client and server certificate the connect fails here.
+			if (endConnect)
+			{
+				connectFailed = true;
+				return;
 			}
 			// Username logins always prompt, prefilled with the stored credentials; on cancel the
 			// stored values are kept and still used.
@@ -1693,8 +1723,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				connectInfo.UserIdentity = userTokenNamePassword;
 			}
 
-			// connectFailed is set only by the server call, so everything before this point cannot
-			// report failure.
+			// Past this point connectFailed is set only by the server call.
 			server.Connect(url, clientHandle, ref connectInfo, out connectFailed);
 		}
 		#endregion

@@ -149,9 +149,8 @@ namespace Fenvovo.ClientAce.DA_Junction
         }
       }
 
-      // Not range-checked. NumericUpDown throws ArgumentOutOfRangeException for a value outside 1
-      // to 10, so 0 fails here.
-      numericUpDown.Value = iterationDepth;
+      // Set through the property, which ignores a depth outside 1 to 10 and keeps 1.
+      IterationDepth = iterationDepth;
     }
     #endregion
 

@@ -58,7 +58,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // Equal entries share their name, so the name's hash fits Equals.
+            return PropertyName == null ? 0 : PropertyName.GetHashCode();
         }
 
         #region IComparable Members
