@@ -209,8 +209,8 @@ namespace Fenvovo.Tests
 					foreach (string handler in new[] { "OnMouseMove", "OnMouseDown" })
 						typeof(ConnectorGrid).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(editor.Grid, new object[] { click });
 
-					// the grid's columns taken off it
-					editor.Grid.TableStyles.Clear();
+					// the table style taken off the grid
+					editor.Grid.TableStyles[0].DataGrid = null;
 				}
 			});
 		}
