@@ -505,7 +505,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 					// 1.4) control and trigger check - report connections without required controls or triggers
 					// ignore setting property validation because this situation here is a deserialize issue
-					if ((Control)m_ControlNames[deserializedConnection.ControlName] == null)
+					if (m_ControlNames[deserializedConnection.ControlName] == null)
 					{
 						controlOrTriggerMissing = true;
 						errors.Add(m_ControlMissing + ": " + deserializedConnection.ItemName + " <-> " + deserializedConnection.ControlName);
@@ -741,7 +741,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 			foreach (OpcUrl opcUrl in urlKeys) // --> for each server
 			{
-                bool connectFailed = false;
+                bool groupComplete = false;
 				DaServerMgt server = m_Servers[opcUrl] as DaServerMgt;
 				if (server == null)
 					continue;
@@ -763,7 +763,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				ArrayList items = new ArrayList();
 				for (int i = 0; i < connections.Count; i++) // --> for each unique update rate and within one update rate for each connection
 				{
-                    connectFailed = false;
+                    groupComplete = false;
 					Connection connection = connections[i];
 					if (connection.Server.CompareTo(opcUrl) != 0)
 					{
@@ -837,9 +837,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 					// different rate or server. Example: rates 500, 500, 1000 give two
 					// subscriptions of two items and one item.
 					if (i == connections.Count - 1 || connections[i].UpdateRate != connections[i + 1].UpdateRate || !connections[i].Server.Equals(connections[i + 1].Server))
-						connectFailed = true; // last porperty which must be synchroniezd as well
+						groupComplete = true; // last property which must be synchronized as well
 					
-					if (connectFailed == true)
+					if (groupComplete == true)
 					{
 						// transform array to ItemID[]
 						ItemIdentifier[] itemIDs = (ItemIdentifier[])items.ToArray(typeof(ItemIdentifier));
@@ -849,7 +849,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 							// The handler is added once for each subscription, so a server with
 							// several groups raises server_DataChanged more than once per change.
 							server.DataChanged += new DaServerMgt.DataChangedEventHandler(server_DataChanged);
-							server.Subscribe(m_SubscriptionCount, true, connection.UpdateRate, out _, 0.0f, ref itemIDs, out int revisedItemIdCount);
+							server.Subscribe(m_SubscriptionCount, true, connection.UpdateRate, out _, 0.0f, ref itemIDs, out int serverSubscription);
 
                             // Report back any read access errors on the ui controls
                             foreach (ItemIdentifier itemIdentifier in itemIDs)
@@ -859,9 +859,7 @@ namespace Fenvovo.ClientAce.DA_Junction
                                 if (!itemIdentifier.ResultID.Succeeded)
                                 {
                                     ClientHandle callBackClientHandle = (ClientHandle)itemIdentifier.ClientHandle;
-                                    string errorMessage = string.Empty;
-               
-                                    errorMessage = "Item Error - " + itemIdentifier.ResultID.Description;
+                                    string errorMessage = "Item Error - " + itemIdentifier.ResultID.Description;
                                     // error
                                     callBackClientHandle.Control.BackColor = m_BackColorError;
                                     ToolTipWrapper toolTipWrapper2 = (ToolTipWrapper)m_ToolTips[callBackClientHandle.Control];
@@ -872,7 +870,7 @@ namespace Fenvovo.ClientAce.DA_Junction
                             }
 
 							m_SubscriptionsServer.Add(m_SubscriptionCount, server);
-							m_SubscriptionsClient.Add(m_SubscriptionCount, revisedItemIdCount);
+							m_SubscriptionsClient.Add(m_SubscriptionCount, serverSubscription);
 							m_SubscriptionCount++;
 						}
 
@@ -1164,7 +1162,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 					connectInfo.UserIdentity = connection.Server.UserIdentity;
 					// The result of the reconnect is ignored here, so the write is tried even when
 					// the reconnect failed and then falls into the catch.
-					connect(server, connection.Server.Url, 1, ref connectInfo, out bool success);
+					connect(server, connection.Server.Url, 1, ref connectInfo, out bool connectFailed);
 				}
 				ArrayList values = new ArrayList();
 				ArrayList itemIDs = new ArrayList();
@@ -1617,28 +1615,28 @@ namespace Fenvovo.ClientAce.DA_Junction
 				// CREATE CLIENT CERTIFICATE
 				if (certificate == null)
 				{
-					CreateCertificateDialog crtDialog = new CreateCertificateDialog();
-					crtDialog.ApplicationURI = CertificateConfiguration.ApplicationURI;
-					crtDialog.IPAddress = "";
-					crtDialog.DomainName = Environment.MachineName;
+					CreateCertificateDialog createCertificateDialog = new CreateCertificateDialog();
+					createCertificateDialog.ApplicationURI = CertificateConfiguration.ApplicationURI;
+					createCertificateDialog.IPAddress = "";
+					createCertificateDialog.DomainName = Environment.MachineName;
 
-					crtDialog.CommonName = CertificateConfiguration.CommonName;
-					crtDialog.Organization = "Enter Organization here";
-					crtDialog.OrganizationUnit = "Enter OrganizationUnit here";
-					crtDialog.Locality = "Enter Locality here";
-					crtDialog.State = "Enter State here";
-					crtDialog.Country = "Enter Country here e.g. US,DE..";
-					DialogResult dlgresult = crtDialog.ShowDialog();
-					if (dlgresult == DialogResult.OK)
+					createCertificateDialog.CommonName = CertificateConfiguration.CommonName;
+					createCertificateDialog.Organization = "Enter Organization here";
+					createCertificateDialog.OrganizationUnit = "Enter OrganizationUnit here";
+					createCertificateDialog.Locality = "Enter Locality here";
+					createCertificateDialog.State = "Enter State here";
+					createCertificateDialog.Country = "Enter Country here e.g. US,DE..";
+					DialogResult createCertificateResult = createCertificateDialog.ShowDialog();
+					if (createCertificateResult == DialogResult.OK)
 					{
-						certificate = crtDialog.Certificate;
+						certificate = createCertificateDialog.Certificate;
 
 						CertificateConfiguration.setCertificateSource(
 							CertificateConfiguration.CertificateStoreName,
 							CertificateConfiguration.CertificateStoreLocation,
 							certificate.Thumbprint,
 							certificate.ApplicationURI);
-						CertificateConfiguration.CommonName = crtDialog.CommonName;
+						CertificateConfiguration.CommonName = createCertificateDialog.CommonName;
 
 						certificate.toWindowsStoreWithPrivateKey(
 							CertificateConfiguration.CertificateStoreLocation,
@@ -1657,15 +1655,15 @@ namespace Fenvovo.ClientAce.DA_Junction
 				{
 					try
 					{
-						byte[] out_serverCertificate = null;
+						byte[] serverCertificate = null;
 						enumerate.getCertificateForEndpoint(
 							url,
 							connectInfo.SecurityPolicyUri,
 							connectInfo.MessageSecurityMode,
-							out out_serverCertificate
+							out serverCertificate
 						);
 
-						connectInfo.ServerCertificate = out_serverCertificate;
+						connectInfo.ServerCertificate = serverCertificate;
 					}
 					catch (Exception)
 					{
@@ -1685,9 +1683,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 					// accepted; a rejected one ends the connect.
 					if (checkedEntry == null)
 					{
-						ShowCertificateDialog crtDialog001 = new ShowCertificateDialog(serverCert);
-						DialogResult dlgresult001 = crtDialog001.ShowDialog();
-						if (dlgresult001 == DialogResult.OK)
+						ShowCertificateDialog showCertificateDialog = new ShowCertificateDialog(serverCert);
+						DialogResult showCertificateResult = showCertificateDialog.ShowDialog();
+						if (showCertificateResult == DialogResult.OK)
 						{
 							serverCert.toWindowsStore(
 								CertificateConfiguration.CertificateStoreLocation,
@@ -1714,8 +1712,8 @@ namespace Fenvovo.ClientAce.DA_Junction
 				UserNameDlg userNameDlg = new UserNameDlg();
 				userNameDlg.Username = userTokenNamePassword.UserName;
 				userNameDlg.Password = userTokenNamePassword.Password;
-				DialogResult dlgresult003 = userNameDlg.ShowDialog();
-				if (dlgresult003 == DialogResult.OK)
+				DialogResult userNameResult = userNameDlg.ShowDialog();
+				if (userNameResult == DialogResult.OK)
 				{
 					userTokenNamePassword.UserName = userNameDlg.Username;
 					userTokenNamePassword.Password = userNameDlg.Password;
