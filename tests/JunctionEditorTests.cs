@@ -200,7 +200,7 @@ namespace Fenvovo.Tests
 					editor.Grid.CurrentCell = new DataGridCell(0, 0);
 					editor.Grid.CurrentCell = new DataGridCell(1, 0);
 					Assert.Equal(("textBoxTemperature", "textBoxMessage"), (editor.Connections[0].ControlName, editor.Connections[1].ControlName));
-					Ui.Field<DataGridComboBoxColumn>(editor, "m_ControlColumn").comboBox.SelectedItem = "textBoxSensor";
+					Ui.Field<DataGridComboBoxColumn>(editor, "m_ControlColumn").ComboBox.SelectedItem = "textBoxSensor";
 					Assert.Equal(("textBoxTemperature", "textBoxSensor"), (editor.Connections[0].ControlName, editor.Connections[1].ControlName));
 
 					// a mouse-down on a row border in the row header, where the grid ends the resize drag

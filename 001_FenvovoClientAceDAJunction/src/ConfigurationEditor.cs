@@ -57,7 +57,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				aConnector.Config = aForm.Configuration;
 
 				String[] aServers = OpcUrl.OpcUrlArrayToStringArray(aForm.Servers);
-				aConnector.AutoAddedServers = (String[])aServers;
+				aConnector.AutoAddedServers = aServers;
 				return aForm.Configuration;
 			}
 
@@ -107,7 +107,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			{
 				if ((component.GetType() == typeof(Form)) || (component.GetType().BaseType == typeof(Form)) || (component.GetType().BaseType.BaseType == typeof(Form)))
 				{
-					parent = (object)component;
+					parent = component;
 					break;
 				}
 			}
@@ -120,7 +120,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 				{
 					if ((component.GetType() == typeof(UserControl)) || (component.GetType().BaseType == typeof(UserControl)) || (component.GetType().BaseType.BaseType == typeof(UserControl)) || (component.GetType().BaseType.BaseType.BaseType == typeof(UserControl)))
 					{
-						parent = (object)component;
+						parent = component;
 					}
 				}
 			}

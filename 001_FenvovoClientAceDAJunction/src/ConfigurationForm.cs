@@ -162,18 +162,18 @@ namespace Fenvovo.ClientAce.DA_Junction
 			ArrayList controlNames = new ArrayList(m_Controls.Keys);
 			controlNames.Sort();
 			m_ControlColumn = new DataGridComboBoxColumn(150, string.Empty, ConnectionValidator.DefaultControlName, Color.Gray, true) { MappingName = "ControlName", HeaderText = "Control", Width = 130 };
-			m_ControlColumn.comboBox.Items.AddRange(controlNames.ToArray());
+			m_ControlColumn.ComboBox.Items.AddRange(controlNames.ToArray());
 
 			PropertyData defaultProperty = new PropertyData { PropertyName = ConnectionValidator.DefaultPropertyName };
 			m_PropertyColumn = new DataGridComboBoxColumn(150, new PropertyData(), defaultProperty, Color.Gray, true) { MappingName = "Property", HeaderText = "Property", Width = 110 };
 
 			DataGridComboBoxColumn directionColumn = new DataGridComboBoxColumn(110, string.Empty, ConnectionValidator.DefaultDirection, Color.Gray, false) { MappingName = "DirectionString", HeaderText = "Direction", Width = 100 };
-			directionColumn.comboBox.Items.AddRange(new object[] { Connection.DirectionStringRead, Connection.DirectionStringWrite, Connection.DirectionStringReadWrite });
+			directionColumn.ComboBox.Items.AddRange(new object[] { Connection.DirectionStringRead, Connection.DirectionStringWrite, Connection.DirectionStringReadWrite });
 
 			DataGridColoredTextBoxColumn itemColumn = new DataGridColoredTextBoxColumn(string.Empty, ConnectionValidator.DefaultItemName, Color.Gray) { MappingName = "ItemName", HeaderText = "Item", Width = 200 };
 
 			m_ServerColumn = new DataGridComboBoxColumn(250, new OpcUrl(string.Empty), new OpcUrl(ConnectionValidator.DefaultServer), Color.Gray, false) { MappingName = "Server", HeaderText = "Server", Width = 160 };
-			m_ServerColumn.comboBox.Items.AddRange(m_Servers.ToArray());
+			m_ServerColumn.ComboBox.Items.AddRange(m_Servers.ToArray());
 
 			DataGridTextBoxColumn rateColumn = new DataGridTextBoxColumn { MappingName = "UpdateRateString", HeaderText = "Update Rate", Width = 70 };
 
@@ -314,12 +314,12 @@ namespace Fenvovo.ClientAce.DA_Junction
 			if (row < 0 || row >= m_Connections.Count)
 				return;
 			Control control = m_Connections[row].Control;
-			m_PropertyColumn.comboBox.Items.Clear();
+			m_PropertyColumn.ComboBox.Items.Clear();
 			if (control != null && m_ControlTreeView != null)
 			{
 				PropertyData[] properties = m_ControlTreeView.GetTypeProperties(control.GetType(), string.Empty, m_ControlTreeView.IterationDepth, 1);
 				Array.Sort(properties);
-				m_PropertyColumn.comboBox.Items.AddRange(properties);
+				m_PropertyColumn.ComboBox.Items.AddRange(properties);
 			}
 		}
 
@@ -352,7 +352,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			node.Nodes.Add(m_Placeholder);
 			treeViewOpc.Nodes.Add(node);
 			if (m_ServerColumn != null)
-				m_ServerColumn.comboBox.Items.Add(server);
+				m_ServerColumn.ComboBox.Items.Add(server);
 		}
 
 		/// <summary>

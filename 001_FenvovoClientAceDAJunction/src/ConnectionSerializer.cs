@@ -16,7 +16,7 @@ namespace Fenvovo.ClientAce.DA_Junction
     class ConnectionSerializer
     {
         private readonly XmlDocument m_XmlDoc = new XmlDocument();
-        private readonly TriggerSerialization m_TriggerSeralizer = new TriggerSerialization();
+        private readonly TriggerSerialization m_TriggerSerializer = new TriggerSerialization();
 
         /// <summary>
         /// Returns the document XML even after an exception; in that case it holds the connections
@@ -118,10 +118,10 @@ namespace Fenvovo.ClientAce.DA_Junction
                         if (connection.Server.UserIdentity.TokenType == UserTokenType.UserName)
                         {
                             // User Name
-                            UserIdentityTokenUserPassword UserIdentityTokenUserPasswordVar = connection.Server.UserIdentity as UserIdentityTokenUserPassword;
+                            UserIdentityTokenUserPassword userPasswordToken = connection.Server.UserIdentity as UserIdentityTokenUserPassword;
                             XmlElement userNameElement = m_XmlDoc.CreateElement("UserName");
                             opcElement.AppendChild(userNameElement);
-                            userNameElement.InnerText = UserIdentityTokenUserPasswordVar.UserName;
+                            userNameElement.InnerText = userPasswordToken.UserName;
                         }
                     }
 
@@ -146,12 +146,12 @@ namespace Fenvovo.ClientAce.DA_Junction
                     }                    
                     
                     // ItemAccessRights
-                    XmlElement ItemAccessRightsElement = m_XmlDoc.CreateElement("ItemAccessRights");
-                    opcElement.AppendChild(ItemAccessRightsElement);
-                    ItemAccessRightsElement.InnerText = connection.ItemAccessRights.ToString();
+                    XmlElement itemAccessRightsElement = m_XmlDoc.CreateElement("ItemAccessRights");
+                    opcElement.AppendChild(itemAccessRightsElement);
+                    itemAccessRightsElement.InnerText = connection.ItemAccessRights.ToString();
                     
                     // Triggers
-                    connectionElement.InnerXml += (m_TriggerSeralizer.Serialize(connection.Triggers)); 
+                    connectionElement.InnerXml += (m_TriggerSerializer.Serialize(connection.Triggers)); 
 
                 }
             }
@@ -243,7 +243,7 @@ namespace Fenvovo.ClientAce.DA_Junction
                         pos = connectionNode.InnerXml.IndexOf("<triggers>");
                         if (pos!=-1)
                         {
-                            connection.Triggers = m_TriggerSeralizer.Deserialize(connectionNode.InnerXml.Substring(pos));
+                            connection.Triggers = m_TriggerSerializer.Deserialize(connectionNode.InnerXml.Substring(pos));
                         }
            
                         // Application Control
@@ -327,7 +327,7 @@ namespace Fenvovo.ClientAce.DA_Junction
                             }
                             else if (node.InnerText == UserTokenType.UserName.ToString())
                             {
-                                UserIdentityTokenUserPassword UserIdentityTokenUserPasswordVar = new UserIdentityTokenUserPassword();
+                                UserIdentityTokenUserPassword userPasswordToken = new UserIdentityTokenUserPassword();
                                 // User Name
                                 node = connectionNode.SelectSingleNode("Opc/UserName");
                                 // Only the user name is restored; Serialize never writes a
@@ -335,9 +335,9 @@ namespace Fenvovo.ClientAce.DA_Junction
                                 // password.
                                 if ((node != null) && (node.InnerText != null) && (node.InnerText.Length > 0))
                                 {
-                                    UserIdentityTokenUserPasswordVar.UserName = node.InnerText;
+                                    userPasswordToken.UserName = node.InnerText;
                                 }
-                                connection.Server.UserIdentity = UserIdentityTokenUserPasswordVar;
+                                connection.Server.UserIdentity = userPasswordToken;
                             }
                             else if (node.InnerText == UserTokenType.Certificate.ToString())
                             {

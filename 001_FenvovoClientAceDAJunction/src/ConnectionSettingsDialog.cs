@@ -96,16 +96,16 @@ namespace Fenvovo.ClientAce.DA_Junction
 			ArrayList controlNames = new ArrayList(m_Controls.Keys);
 			controlNames.Sort();
 			DataGridComboBoxColumn controlColumn = new DataGridComboBoxColumn(150, string.Empty, TriggerValidator.DefaultControlName, Color.Gray, true) { MappingName = "ControlName", HeaderText = "Control", Width = 170 };
-			controlColumn.comboBox.Items.AddRange(controlNames.ToArray());
+			controlColumn.ComboBox.Items.AddRange(controlNames.ToArray());
 
 			m_EventColumn = new DataGridComboBoxColumn(150, string.Empty, TriggerValidator.DefaultEventName, Color.Gray, true) { MappingName = "Event", HeaderText = "Event", Width = 150 };
 
 			DataGridComboBoxColumn conditionColumn = new DataGridComboBoxColumn(120, string.Empty, string.Empty, Color.Black, false) { MappingName = "Condition", HeaderText = "Key Condition", Width = 150 };
-			conditionColumn.comboBox.Items.Add(AllKeys);
+			conditionColumn.ComboBox.Items.Add(AllKeys);
 			foreach (Keys key in Enum.GetValues(typeof(Keys)))
 			{
-				if (key != Keys.None && !conditionColumn.comboBox.Items.Contains(key))
-					conditionColumn.comboBox.Items.Add(key);
+				if (key != Keys.None && !conditionColumn.ComboBox.Items.Contains(key))
+					conditionColumn.ComboBox.Items.Add(key);
 			}
 
 			style.GridColumnStyles.AddRange(new DataGridColumnStyle[] { controlColumn, m_EventColumn, conditionColumn });
@@ -140,11 +140,11 @@ namespace Fenvovo.ClientAce.DA_Junction
 		{
 			ValidateTriggers();
 			int row = gridTriggers.CurrentCell.RowNumber;
-			m_EventColumn.comboBox.Items.Clear();
+			m_EventColumn.ComboBox.Items.Clear();
 			if (row < 0 || row >= m_Triggers.Count || m_Triggers[row].Control == null)
 				return;
 			foreach (EventInfo info in m_Triggers[row].Control.GetType().GetEvents())
-				m_EventColumn.comboBox.Items.Add(info.Name);
+				m_EventColumn.ComboBox.Items.Add(info.Name);
 		}
 
 		private void gridTriggers_RowRemoved(object sender, int row)

@@ -93,8 +93,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		// Get the top row from the datagrid's visible rows
 		public int GetTopRow()
 		{
-			int result = HitTest(m_FirstVisibleRowX, m_FirstVisibleRowY).Row;
-			return result;
+			return HitTest(m_FirstVisibleRowX, m_FirstVisibleRowY).Row;
 		}
 
 		// Scroll the datagrid to a specified row

@@ -463,7 +463,7 @@ namespace Fenvovo.ClientAce.DA_Junction
                     }
                     else if (customProperties[j] is EditorBrowsableAttribute)
                     {
-                        browsable = ((EditorBrowsableAttribute)customProperties[j]).State != EditorBrowsableState.Never ? true : false;
+                        browsable = ((EditorBrowsableAttribute)customProperties[j]).State != EditorBrowsableState.Never;
                         break;
                     }
                 }

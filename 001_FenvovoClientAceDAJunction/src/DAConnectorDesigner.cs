@@ -159,7 +159,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			}
 			if (designerHost != null)
 			{
-				Form ParentForm = designerHost.RootComponent as Form;
+				Form parentForm = designerHost.RootComponent as Form;
 
 				System.ComponentModel.Component conn = (System.ComponentModel.Component) Component;
 
@@ -168,7 +168,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 					// A component that is not ClientAceDA_Junction throws here, and the outer
 					// handler logs and shows it.
 					DAConnector = (ClientAceDA_Junction) conn;
-					DAConnector.Parent = ParentForm;
+					DAConnector.Parent = parentForm;
 				}
 			}
 		}

@@ -15,9 +15,9 @@ namespace Fenvovo.ClientAce.DA_Junction
 		/// removed when the list drops down and put back if nothing is chosen.
 		/// </summary>
 		private object m_ToRemove;
-		readonly private DataGridComboBox combobox;
+		readonly private DataGridComboBox m_ComboBox;
 
-		public int M_Row
+		public int Row
 		{
 			get { return m_Row; }
 		}
@@ -28,24 +28,24 @@ namespace Fenvovo.ClientAce.DA_Junction
 		#endregion
 
 		#region Public members
-		public DataGridComboBox comboBox { get { return combobox; } }
+		public DataGridComboBox ComboBox { get { return m_ComboBox; } }
 		// Constructor that initializes a datagrid combobox column
 		public DataGridComboBoxColumn(int minWidth, object valueToDetect, object valueToSet, Color color, bool sorted) : base(valueToDetect, valueToSet, color)
 		{
 			// Create the ComboBox 
-			combobox = new DataGridComboBox();
-			combobox.Sorted = sorted;
-			combobox.Visible = false;
+			m_ComboBox = new DataGridComboBox();
+			m_ComboBox.Sorted = sorted;
+			m_ComboBox.Visible = false;
 			// DropDownList stops free typing, so a cell value not in the list can only be shown by
 			// adding it as an item.
-			combobox.DropDownStyle = ComboBoxStyle.DropDownList;
+			m_ComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 
 			// Wire the events of this class to the parent class
-			combobox.Leave += new EventHandler(ComboHide);
-			combobox.SelectedIndexChanged += new EventHandler(ComboSelectedIndexChanged);
-			combobox.DropDown += new EventHandler(combobox_DropDown);
-			combobox.SelectedValueChanged += new EventHandler(combobox_SelectedValueChanged);
-			combobox.DropDownClosed += new DataGridComboBox.DropDownCloseEventHandler(combobox_DropDownClose);
+			m_ComboBox.Leave += new EventHandler(ComboHide);
+			m_ComboBox.SelectedIndexChanged += new EventHandler(ComboSelectedIndexChanged);
+			m_ComboBox.DropDown += new EventHandler(combobox_DropDown);
+			m_ComboBox.SelectedValueChanged += new EventHandler(combobox_SelectedValueChanged);
+			m_ComboBox.DropDownClosed += new DataGridComboBox.DropDownCloseEventHandler(combobox_DropDownClose);
 
 			m_MinWidth = minWidth;
 		}
@@ -55,19 +55,19 @@ namespace Fenvovo.ClientAce.DA_Junction
 		// Wrappers
 		private void ComboHide(object sender, EventArgs e)
 		{
-			object selectedItem = comboBox.SelectedItem;
+			object selectedItem = ComboBox.SelectedItem;
 			if (selectedItem != null)
 			{
 				// Written to the edited row: the CurrencyManager may already be on the next one.
 				this.SetColumnValueAtRow(m_CMSource, m_Row, selectedItem);
 			}
-			combobox.Visible = false;
-			combobox.Hide();
+			m_ComboBox.Visible = false;
+			m_ComboBox.Hide();
 		}
 
 		private void ComboSelectedIndexChanged(object sender, EventArgs e)
 		{
-			object selectedItem = comboBox.SelectedItem;
+			object selectedItem = ComboBox.SelectedItem;
 			if (selectedItem != null)
 			{
 				if (m_CMSource != null)
@@ -84,7 +84,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			{
 				// Taking the extra value out while the list is open keeps it from being offered as
 				// a normal choice.
-				comboBox.Items.Remove(m_ToRemove);
+				ComboBox.Items.Remove(m_ToRemove);
 			}
 		}
 
@@ -93,14 +93,14 @@ namespace Fenvovo.ClientAce.DA_Junction
 			// Reselect the pervious item if the dropdown closes without a selection.
 			if (m_ToRemove != null)
 			{
-				if (!comboBox.Items.Contains(m_ToRemove))
+				if (!ComboBox.Items.Contains(m_ToRemove))
 				{
 					// The extra value is restored only when the list closed with nothing selected,
 					// so the cell does not show blank.
-					if (comboBox.SelectedItem == null)
+					if (ComboBox.SelectedItem == null)
 					{
-						comboBox.Items.Add(m_ToRemove);
-						comboBox.SelectedItem = m_ToRemove;
+						ComboBox.Items.Add(m_ToRemove);
+						ComboBox.SelectedItem = m_ToRemove;
 					}
 				}
 			}
@@ -111,15 +111,15 @@ namespace Fenvovo.ClientAce.DA_Junction
 			// Remove the temp item if the selected item is empty
 			if (m_ToRemove != null)
 			{
-				if (!comboBox.Items.Contains(m_ToRemove))
+				if (!ComboBox.Items.Contains(m_ToRemove))
 				{
-					string selectedValue = comboBox.SelectedItem as string;
+					string selectedValue = ComboBox.SelectedItem as string;
 					// An empty string selection counts as no selection, so the extra value is
 					// brought back the same way.
 					if (selectedValue != null && selectedValue.Length == 0)
 					{
-						comboBox.Items.Add(m_ToRemove);
-						comboBox.SelectedItem = m_ToRemove;
+						ComboBox.Items.Add(m_ToRemove);
+						ComboBox.SelectedItem = m_ToRemove;
 					}
 				}
 			}
@@ -129,7 +129,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 		{
 			// Creates a new combobox for the column; a column taken off its grid gets null.
 			if (value != null)
-				value.Controls.Add(combobox);
+				value.Controls.Add(m_ComboBox);
 			// The combo box must be a child control of the grid before the base class sees the
 			// grid, or it would not draw over the cells.
 			base.SetDataGridInColumn(value);
@@ -154,7 +154,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 
 			// Specify the combobox parent as the datagrid that the column
 			// belongs to
-			combobox.Parent = DataGridTableStyle.DataGrid;
+			m_ComboBox.Parent = DataGridTableStyle.DataGrid;
 
 			// Narrow columns are widened for the editor only, so the drop-down stays usable; the
 			// column itself keeps its width.
@@ -164,7 +164,7 @@ namespace Fenvovo.ClientAce.DA_Junction
 			}
 
 			// Force the combobox to same bounds as the column being edited
-			combobox.Bounds = bounds;
+			m_ComboBox.Bounds = bounds;
 
 			// Get the value at the specified row
 			object val = GetColumnValueAtRow(source, rowNum);
@@ -174,11 +174,11 @@ namespace Fenvovo.ClientAce.DA_Junction
 			if (val != null && val.GetType() == typeof(PropertyData))
 			{
 				bool found = false;
-				foreach (PropertyData item in comboBox.Items)
+				foreach (PropertyData item in ComboBox.Items)
 				{
 					if (((PropertyData)val).PropertyName == item.PropertyName)
 					{
-						comboBox.SelectedItem = item;
+						ComboBox.SelectedItem = item;
 						found = true;
 						break;
 					}
@@ -187,36 +187,36 @@ namespace Fenvovo.ClientAce.DA_Junction
 				// Check if the value was auto renamed and was not found.
 				if (!found)
 				{
-					comboBox.Items.Add(val);
-					comboBox.SelectedItem = val;
+					ComboBox.Items.Add(val);
+					ComboBox.SelectedItem = val;
 					m_ToRemove = val;
 				}
 			}
-			else if (val != null && !comboBox.Items.Contains(val))
+			else if (val != null && !ComboBox.Items.Contains(val))
 			{
-				comboBox.Items.Add(val);
-				comboBox.SelectedItem = val;
+				ComboBox.Items.Add(val);
+				ComboBox.SelectedItem = val;
 				m_ToRemove = val;
 			}
 			else
 			{
-				if (comboBox.SelectedItem != val)
+				if (ComboBox.SelectedItem != val)
 				{
-					comboBox.SelectedItem = val;
+					ComboBox.SelectedItem = val;
 				}
 
 				// SelectedItem quietly refuses values not in the list; if the pick did not take,
 				// the selection is cleared instead of showing a stale item.
-				if (val != null && !val.Equals(comboBox.SelectedItem))
+				if (val != null && !val.Equals(ComboBox.SelectedItem))
 				{
-					comboBox.SelectedItem = null;
+					ComboBox.SelectedItem = null;
 				}
 			}
 
 			// Display the control and associated editor
-			combobox.Visible = cellIsVisible && !readOnly;
-			combobox.BringToFront();
-			combobox.Focus();
+			m_ComboBox.Visible = cellIsVisible && !readOnly;
+			m_ComboBox.BringToFront();
+			m_ComboBox.Focus();
 		}
 
 		// Used for resizing
@@ -238,14 +238,14 @@ namespace Fenvovo.ClientAce.DA_Junction
 			SizeF s;
 			// Width is taken from the widest item text plus 25 pixels for the drop-down button;
 			// items "AB" at 30.2 wide give 31 + 25 = 56.
-			foreach (string text in combobox.GetDisplayText())
+			foreach (string text in m_ComboBox.GetDisplayText())
 			{
 				s = g.MeasureString(text, DataGridTableStyle.DataGrid.Font);
 				if (s.Width > width)
 					width = (int)Math.Ceiling(s.Width);
 			}
 
-			return new Size(width + 25, combobox.PreferredHeight + 2);
+			return new Size(width + 25, m_ComboBox.PreferredHeight + 2);
 		}
 
 		// Override the base paint to paint the text only. This uses the dropdown style.

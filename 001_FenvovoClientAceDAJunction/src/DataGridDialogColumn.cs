@@ -11,43 +11,13 @@ namespace Fenvovo.ClientAce.DA_Junction
 	{
 		public delegate void ButtonClick(object sender, System.EventArgs args);
 		private System.Windows.Forms.Button m_Button =null;
-		private ButtonClick m_ButtonClicked =null;
-		public event ButtonClick ButtonClicked
-		{
-		
-			add
-			{
-				// Lock-free subscribe. CompareExchange only swaps when the field still holds tmp;
-				// if another thread changed it, the loop retries with the newer list.
-				ButtonClick tmp2 =null,tmp =m_ButtonClicked;
-				do
-				{
-					tmp2=tmp;
-					tmp =System.Threading.Interlocked.CompareExchange<ButtonClick>(ref
-						m_ButtonClicked,(ButtonClick)System.Delegate.Combine(tmp2, value),
-						tmp);
-				}while(tmp !=tmp2);
-			}
-			remove
-			{
-				// Same retry loop as add, using Delegate.Remove; removing a handler that is not
-				// subscribed leaves the list unchanged.
-				ButtonClick tmp2 = null,tmp = m_ButtonClicked;
-				do
-				{
-					tmp2 = tmp;
-					tmp=System.Threading.Interlocked.CompareExchange<ButtonClick>(ref
-						m_ButtonClicked,(ButtonClick)System.Delegate.Remove(tmp2, value),
-						tmp);
-				}while(tmp !=tmp2);
-			}
-		}
+		public event ButtonClick ButtonClicked;
 		
 		public void OnButtonClicked(object sender, System.EventArgs args)
 		{
-			// A null field means no handlers are subscribed.
-			if(m_ButtonClicked !=null)
-				m_ButtonClicked.Invoke(sender, args);
+			// A null event means no handlers are subscribed.
+			if(ButtonClicked !=null)
+				ButtonClicked(sender, args);
 		}
 
 		public Button Button { get { return m_Button; } }

@@ -68,44 +68,44 @@ namespace Fenvovo.ClientAce.DA_Junction
         {
           foreach (XmlNode node in nodes)
           {
-            Trigger triggernode = new Trigger();
-            XmlNode triggerNode;
+            Trigger trigger = new Trigger();
+            XmlNode childNode;
 
-            triggerNode = node.SelectSingleNode("control");
-            if (triggerNode != null)
+            childNode = node.SelectSingleNode("control");
+            if (childNode != null)
             {
-              triggernode.ControlName = triggerNode.InnerText;
+              trigger.ControlName = childNode.InnerText;
             }
 
-            triggerNode = node.SelectSingleNode("event");
-            if (triggerNode != null)
+            childNode = node.SelectSingleNode("event");
+            if (childNode != null)
             {
-              triggernode.Event = triggerNode.InnerText;
+              trigger.Event = childNode.InnerText;
             }
 
-            triggerNode = node.SelectSingleNode("condition");
-            if (triggerNode != null && !String.IsNullOrEmpty(triggerNode.InnerText))
+            childNode = node.SelectSingleNode("condition");
+            if (childNode != null && !String.IsNullOrEmpty(childNode.InnerText))
             {
               try
               {
                 // "<All Keys>" stays a string. Other text is parsed as Keys ignoring case, so "a"
                 // gives Keys.A and "Control, A" a combination.
-                if (triggerNode.InnerText == "<All Keys>")
+                if (childNode.InnerText == "<All Keys>")
                 {
-                  triggernode.Condition = "<All Keys>";
+                  trigger.Condition = "<All Keys>";
                 }
                 else
                 {
-                  triggernode.Condition = Enum.Parse(typeof(System.Windows.Forms.Keys), triggerNode.InnerText, true);
+                  trigger.Condition = Enum.Parse(typeof(System.Windows.Forms.Keys), childNode.InnerText, true);
                 }
               }
               catch (Exception)
               {
                 // An unparseable condition becomes an empty string, and the trigger is still kept.
-                triggernode.Condition = String.Empty;
+                trigger.Condition = String.Empty;
               }
             }
-            triggers.Add(triggernode);
+            triggers.Add(trigger);
           }
         }
       }
