@@ -287,7 +287,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				// When the control has no Name, the class name stands in for it in the caption.
 				if(name == null || name.Length == 0)
 				{
-					name = (string)"ClientAceRalneFenChannelSettings";
+					name = "ClientAceRalneFenChannelSettings";
 				}
 
 				// configuration error
@@ -315,18 +315,18 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 					// Connect this client to server
 					//-------------------------------------------
-					bool localCLSID = false;
-					string p_ProgID = this.ProgID;
+					bool connectFailed = false;
+					string progID = this.ProgID;
 					// Only the default ProgID gets the CLSID appended. A custom ProgID is used
 					// exactly as given.
-					if(p_ProgID == ProgID_const)
+					if(progID == ProgID_const)
 					{
-						p_ProgID = ProgID_CLSID;
+						progID = ProgID_CLSID;
 					}
-					string Urlstring1 = Praefix + this.m_NodeName + "/" + p_ProgID;
-					ConnectInfo conInfo = new ConnectInfo("en-US", true, true, 0);
+					string url = Praefix + this.m_NodeName + "/" + progID;
+					ConnectInfo connectInfo = new ConnectInfo("en-US", true, true, 0);
 				
-					this.m_ServerMgt.Connect(Urlstring1,0,ref conInfo,out localCLSID);
+					this.m_ServerMgt.Connect(url,0,ref connectInfo,out connectFailed);
 					//-------------------------------------------
 
 					this.m_ServerMgt.DataChanged += new DaServerMgt.DataChangedEventHandler(server_DataChanged);
@@ -342,7 +342,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 						string name = this.Name;
 						if(name == null || name.Length == 0)
 						{
-							name = (string)"ClientAceRalneFenChannelSettings";
+							name = "ClientAceRalneFenChannelSettings";
 						}
 
 						//	configuration error
@@ -381,7 +381,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 						tabPageCon = new TabPage(dev);
 						tabPageCon.Location = new System.Drawing.Point(4, 22);
-						tabPageCon.Name = (string)("tabPage" + dev);
+						tabPageCon.Name = "tabPage" + dev;
 						tabPageCon.Size = new System.Drawing.Size(344, 198);
 						// This is the page count before the add, so the new page gets the next
 						// index.
@@ -584,7 +584,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 		private void AddSerialItems()
 		{
-			ReturnCode result = (ReturnCode)0;
+			ReturnCode result = ReturnCode.SUCCEEDED;
 
 			try
 			{
@@ -593,20 +593,19 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				// subscribed only when this returns zero.
 				result =  this.m_ServerMgt.GetProperties(ref m_SerialItems, ref m_PropertyIDs, false, false, out itemProperties);
 	
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					result = this.m_ServerMgt.SubscriptionAddItems(this.m_ServerSubscription, ref m_SerialItems);
 				}
 			}
-			catch(System.Exception e)
+			catch(System.Exception)
 			{
-				string msg = e.Message;
 				// An exception counts as failure, so the finally block hides the tab.
-				result = (ReturnCode)1;
+				result = ReturnCode.ITEMERROR;
 			}
 			finally
 			{
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					// Contains avoids adding the page a second time, because the Designer already
 					// placed it.
@@ -648,7 +647,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 		private void AddRTSManualItems()
 		{
-			ReturnCode result = (ReturnCode)0;
+			ReturnCode result = ReturnCode.SUCCEEDED;
 
 			try
 			{
@@ -656,19 +655,18 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				// Same existence check as AddSerialItems, applied to the RTS manual items.
 				result =  this.m_ServerMgt.GetProperties(ref m_RTSManualItems, ref m_PropertyIDs, false, false, out itemProperties);
 	
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					result = this.m_ServerMgt.SubscriptionAddItems(this.m_ServerSubscription, ref m_RTSManualItems);
 				}
 			}
-			catch(System.Exception e)
+			catch(System.Exception)
 			{
-				string msg = e.Message;
-				result = (ReturnCode)1;
+				result = ReturnCode.ITEMERROR;
 			}
 			finally
 			{
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					if(!tabControl.TabPages.Contains(tabPageRTSManual))
 					{
@@ -703,7 +701,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 		private void AddUnsolicitedEncapsulationItems()
 		{
-			ReturnCode result = (ReturnCode)0;
+			ReturnCode result = ReturnCode.SUCCEEDED;
 
 			try
 			{
@@ -712,19 +710,18 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				// items.
 				result =  this.m_ServerMgt.GetProperties(ref m_UnsolicitedEncapsulationItems, ref m_PropertyIDs, false, false, out itemProperties);
 	
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					result = this.m_ServerMgt.SubscriptionAddItems(this.m_ServerSubscription, ref m_UnsolicitedEncapsulationItems);
 				}
 			}
-			catch(System.Exception e)
+			catch(System.Exception)
 			{
-				string msg = e.Message;
-				result = (ReturnCode)1;
+				result = ReturnCode.ITEMERROR;
 			}
 			finally
 			{
-				if(result == (ReturnCode)0)
+				if(result == ReturnCode.SUCCEEDED)
 				{
 					if(!tabControl.TabPages.Contains(tabPageUnsolicitedEncapsulation))
 					{
@@ -758,9 +755,9 @@ namespace Fenvovo.ClientAce.RalneFenControls
 				{
 					// The call repeats until the server returns an empty continuation point. All
 					// pages are collected.
-					m_ServerMgt.Browse((string)this.ChannelName, string.Empty,
-						ref continuationPoint, (int)0, (BrowseFilter)1, (int[])null,
-						(bool)false, (bool)false, out elements, out moreElements);
+					m_ServerMgt.Browse(this.ChannelName, string.Empty,
+						ref continuationPoint, 0, BrowseFilter.BRANCH, null,
+						false, false, out elements, out moreElements);
 
 					foreach (BrowseElement elem in elements)
 					{
@@ -843,7 +840,6 @@ namespace Fenvovo.ClientAce.RalneFenControls
 					if(iar.IsCompleted)
 						EndInvoke(iar);
 					m_AsyncCallbacks.Remove(iar);
-					iar = null;
 				}
 			}
 
@@ -856,7 +852,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 					TextBox box = newValue.ClientHandle as TextBox;
 					if(box != null)
 					{
-						box.Text = ((ItemValue)newValue).Value.ToString();
+						box.Text = newValue.Value.ToString();
 					}
 					else
 					{
@@ -865,7 +861,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 						{
 							// The spinner accepts only 1 to 10. A server value outside that range
 							// throws, and the empty catch skips only this item.
-							num.Value = Convert.ToDecimal(((ItemValue)newValue).Value);
+							num.Value = Convert.ToDecimal(newValue.Value);
 						}
 						else
 						{
@@ -875,7 +871,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 								// Setting SelectedItem raises SelectedIndexChanged, so a server
 								// update is written back through
 								// comboBoxNetworkAdapter_SelectedIndexChanged.
-								cmb.SelectedItem = ((ItemValue)newValue).Value;
+								cmb.SelectedItem = newValue.Value;
 							}
 							else
 							{
@@ -883,7 +879,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 								if(str == AvailableNetworkAdapters)
 								{
 									ArrayList list = new ArrayList();
-									this.GetAdapters(0, ((ItemValue)newValue).Value.ToString(), list);
+									this.GetAdapters(0, newValue.Value.ToString(), list);
 									// Only adapters not yet in the list are added, so a repeated delivery adds no duplicates.
 									foreach(string adapter in list)
 										if(!comboBoxNetworkAdapter.Items.Contains(adapter))
@@ -896,13 +892,13 @@ namespace Fenvovo.ClientAce.RalneFenControls
 									{
 										// Only a bool value changes the box. Any other type leaves
 										// it as it is.
-										if(((ItemValue)newValue).Value.GetType() == typeof(bool))
+										if(newValue.Value.GetType() == typeof(bool))
 										{
 											// A change of Checked raises
 											// checkBoxEnableDiagnostics_CheckedChanged, which
 											// writes the value back and adds or removes the
 											// counters.
-											checkBox.Checked = (bool)((ItemValue)newValue).Value;
+											checkBox.Checked = (bool)newValue.Value;
 										}
 									}
 								}
@@ -921,7 +917,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 		private void GetAdapters(int startIndex, string value, ArrayList adapters)
 		{
 			// "A;B" gives "A" and "B". An empty value gives a single empty entry.
-			string[] values = value.Split((char)';');
+			string[] values = value.Split(';');
 			foreach(string str in values)
 			{
 				adapters.Add(str);
@@ -970,7 +966,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 
 			// The write happens before subscribing, so the counters are enabled on the server when
 			// they are added.
-			this.WriteItem((string)(this.ChannelName + EnableDiagnostics), checkBoxEnableDiagnostics.Checked);
+			this.WriteItem(this.ChannelName + EnableDiagnostics, checkBoxEnableDiagnostics.Checked);
 
 			this.AddDiagnosticItems(this.checkBoxEnableDiagnostics.Checked);
 		}
@@ -993,7 +989,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 			// With DropDownList style, Text is the selected adapter name.
 			string txt = comboBoxNetworkAdapter.Text;
 
-			this.WriteItem((string)(this.ChannelName + NetworkAdapter), txt);
+			this.WriteItem(this.ChannelName + NetworkAdapter, txt);
 		}
 
 		private void WriteItem(string name, object value)
@@ -1061,7 +1057,7 @@ namespace Fenvovo.ClientAce.RalneFenControls
 			string cap = this.Name;
 			if(cap == null || cap.Length == 0)
 			{
-				cap = (string)"ClientAceRalneFenChannelSettings";
+				cap = "ClientAceRalneFenChannelSettings";
 			}
 			cap = m_RuntimeErrorHeadline + cap;
 

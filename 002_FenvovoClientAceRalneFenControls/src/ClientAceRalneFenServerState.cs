@@ -19,7 +19,7 @@ namespace Fenvovo.ClientAce.RalneFenControls {
         // ProgID+StartAdress 
         private const string ProgID_CLSID = "FenvoVo.RalneFen.V4/{6e6170f0-ff2d-11d2-8087-00105aa8f840}";
         private string m_NodeName = "localhost";
-        private string m_ProgID = "FenvoVo.RalneFen.V4";
+        private string m_ProgID = ProgID_const;
         private const string Date = "_System._Date";
         private const string Time = "_System._Time";
         private const string ClientCount = "_System._ClientCount";
@@ -44,13 +44,13 @@ namespace Fenvovo.ClientAce.RalneFenControls {
         // saves ASyncResults
         private ArrayList m_AsyncCallbacks = new ArrayList(5);
         private System.Windows.Forms.GroupBox groupBoxServerState;
-        private System.Windows.Forms.Label label1; //Client Count:
+        private System.Windows.Forms.Label labelClientCount; //Client Count:
         private System.Windows.Forms.TextBox textBoxClientCount; //ClientCount
         private System.Windows.Forms.TextBox textBoxTotalTagCount; //TotalTagCount
         private System.Windows.Forms.Label labelTotalTagCount; //Total Tag Count:
         private System.Windows.Forms.TextBox textBoxActiveTagCount;  //ActiveTagCount
         private System.Windows.Forms.Label labelActiveTagCount; //Active Tag Count:
-        private System.Windows.Forms.Label label4; //Project Name:
+        private System.Windows.Forms.Label labelProjectName; //Project Name:
         private System.Windows.Forms.TextBox textBoxProjectName;  //Project Name
         private System.Windows.Forms.Label labelDate; // Date:
         private System.Windows.Forms.Label labelTime; //Time:
@@ -130,13 +130,13 @@ namespace Fenvovo.ClientAce.RalneFenControls {
         private void InitializeComponent() {
             this.groupBoxServerState = new System.Windows.Forms.GroupBox();
 
-            this.label1 = new System.Windows.Forms.Label();
+            this.labelClientCount = new System.Windows.Forms.Label();
             this.textBoxClientCount = new System.Windows.Forms.TextBox();
             this.textBoxTotalTagCount = new System.Windows.Forms.TextBox();
             this.labelTotalTagCount = new System.Windows.Forms.Label();
             this.textBoxActiveTagCount = new System.Windows.Forms.TextBox();
             this.labelActiveTagCount = new System.Windows.Forms.Label();
-            this.label4 = new System.Windows.Forms.Label();
+            this.labelProjectName = new System.Windows.Forms.Label();
             this.textBoxProjectName = new System.Windows.Forms.TextBox();
             this.textBoxDate = new System.Windows.Forms.TextBox();
             this.labelDate = new System.Windows.Forms.Label();
@@ -154,13 +154,13 @@ namespace Fenvovo.ClientAce.RalneFenControls {
             this.groupBoxServerState.Controls.Add(this.textBoxDate);
             this.groupBoxServerState.Controls.Add(this.labelDate);
             this.groupBoxServerState.Controls.Add(this.textBoxProjectName);
-            this.groupBoxServerState.Controls.Add(this.label4);
+            this.groupBoxServerState.Controls.Add(this.labelProjectName);
             this.groupBoxServerState.Controls.Add(this.textBoxActiveTagCount);
             this.groupBoxServerState.Controls.Add(this.labelActiveTagCount);
             this.groupBoxServerState.Controls.Add(this.textBoxTotalTagCount);
             this.groupBoxServerState.Controls.Add(this.labelTotalTagCount);
             this.groupBoxServerState.Controls.Add(this.textBoxClientCount);
-            this.groupBoxServerState.Controls.Add(this.label1);
+            this.groupBoxServerState.Controls.Add(this.labelClientCount);
             this.groupBoxServerState.Location = new System.Drawing.Point(0, 0);
             this.groupBoxServerState.Name = "groupBoxServerState";
             this.groupBoxServerState.Size = new System.Drawing.Size(392, 168);
@@ -169,13 +169,13 @@ namespace Fenvovo.ClientAce.RalneFenControls {
             this.groupBoxServerState.Text = "Server State";
 
             // 
-            // label1
+            // labelClientCount
             // 
-            this.label1.Location = new System.Drawing.Point(8, 28);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(100, 16);
-            this.label1.TabIndex = 0;
-            this.label1.Text = "Client Count:";
+            this.labelClientCount.Location = new System.Drawing.Point(8, 28);
+            this.labelClientCount.Name = "labelClientCount";
+            this.labelClientCount.Size = new System.Drawing.Size(100, 16);
+            this.labelClientCount.TabIndex = 0;
+            this.labelClientCount.Text = "Client Count:";
             // 
             // textBoxClientCount
             // 
@@ -217,13 +217,13 @@ namespace Fenvovo.ClientAce.RalneFenControls {
             this.labelActiveTagCount.TabIndex = 4;
             this.labelActiveTagCount.Text = "Active Tag Count:";
             // 
-            // label4
+            // labelProjectName
             // 
-            this.label4.Location = new System.Drawing.Point(8, 116);
-            this.label4.Name = "label4";
-            this.label4.Size = new System.Drawing.Size(100, 16);
-            this.label4.TabIndex = 6;
-            this.label4.Text = "Project Name:";
+            this.labelProjectName.Location = new System.Drawing.Point(8, 116);
+            this.labelProjectName.Name = "labelProjectName";
+            this.labelProjectName.Size = new System.Drawing.Size(100, 16);
+            this.labelProjectName.TabIndex = 6;
+            this.labelProjectName.Text = "Project Name:";
             // 
             // textBoxProjectName
             // 
@@ -303,7 +303,6 @@ namespace Fenvovo.ClientAce.RalneFenControls {
                     if (asyncResult.IsCompleted)
                         EndInvoke(asyncResult);
                     m_AsyncCallbacks.Remove(asyncResult);
-                    asyncResult = null;
                 } // if (m_AsyncCallbacks.Count > 0) {
             } // lock (m_AsyncCallbacks.SyncRoot) {
 
@@ -312,7 +311,7 @@ namespace Fenvovo.ClientAce.RalneFenControls {
                 // Values whose handle is not a TextBox are skipped.
                 textBox = itemValueCallback.ClientHandle as TextBox;
                 if (textBox != null) {
-                    object value = ((ItemValue)itemValueCallback).Value;
+                    object value = itemValueCallback.Value;
                     // A null value clears the field instead of throwing.
                     textBox.Text = value != null ? value.ToString() : string.Empty;
                 } // if (textBox != null) {
@@ -342,23 +341,23 @@ namespace Fenvovo.ClientAce.RalneFenControls {
                     // Dispose and HandleCreated check IsConnected for this reason.
                     m_ServerMgt = new DaServerMgt();
 
-                    bool opcIs20Server;
+                    bool connectFailed;
                     try {
                         // Connect to Server
                         // -----------------
-                        string riid = ProgID;
+                        string progID = ProgID;
                         // The comparison is exact and case-sensitive. Only the unchanged default
                         // ProgID gets the class ID appended; any other value is passed through as
                         // typed.
-                        if (riid == ProgID_const) {
+                        if (progID == ProgID_const) {
                             // force CLSID to Class Product ID
-                            riid = ProgID_CLSID;
+                            progID = ProgID_CLSID;
                         }
 
-                        string url = Praefix + m_NodeName + "/" + riid;
+                        string url = Praefix + m_NodeName + "/" + progID;
 
                         ConnectInfo connectInfo = new ConnectInfo("en-US", true, true, 0);
-                        m_ServerMgt.Connect(url, 0, ref connectInfo, out opcIs20Server);
+                        m_ServerMgt.Connect(url, 0, ref connectInfo, out connectFailed);
 
                         // Subscription 
                         // ------------

@@ -633,9 +633,8 @@ namespace Fenvovo.ClientAce.RalneFenControls
                         ref items);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string sync = ex.Message;
                 retVal = ReturnCode.ITEMERROR;
             }
         }
