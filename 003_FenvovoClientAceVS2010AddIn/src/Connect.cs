@@ -345,7 +345,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 			vsCommandStatus result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
 
 			Array projects = m_ApplicationObject.ActiveSolutionProjects as Array;
-			bool invisible = false;
+			bool visible = false;
 			if(projects != null && projects.Length > 0)
 			{
 				// Check for multiple projects
@@ -365,12 +365,12 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 							}
 						
 							result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
-							invisible = true;
+							visible = true;
 							break;
 						}
 
 						result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
-						invisible = true;
+						visible = true;
 						break;
 					}
 					
@@ -390,7 +390,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 								}
 
 								result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
-								invisible = true;
+								visible = true;
 								break;
 							}
 						}
@@ -406,7 +406,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 			// one selected project was found unsigned. A VB project with no stored flag counts as
 			// unsigned, and a C# project whose post-build event lacks the sign line counts as
 			// unsigned.
-			if(invisible == true)
+			if(visible == true)
 			{
 				result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
 			}
@@ -423,7 +423,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 			vsCommandStatus result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
 
 			Array projects = m_ApplicationObject.ActiveSolutionProjects as Array;
-			bool invisible = false;
+			bool visible = false;
 			if(projects != null && projects.Length > 0)
 			{
 				// Check for multiple projects
@@ -441,7 +441,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 							}
 
 							result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
-							invisible = true;
+							visible = true;
 							break;
 						}
 
@@ -461,7 +461,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 								if(currentPostBuildEvent != null && currentPostBuildEvent.IndexOf(postBuildStringx86) != -1)
 								{
 									result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
-									invisible = true;
+									visible = true;
 									break;
 								}
 
@@ -479,7 +479,7 @@ namespace Fenvovo.ClientAce.VS2010AddIn
 
 			// Unsign is shown only when at least one selected project was found signed. A VB
 			// project with no stored flag counts as not signed here, unlike in GetSignStatus.
-			if(invisible == true)
+			if(visible == true)
 			{
 				result = vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled;
 			}
